@@ -63,7 +63,7 @@ namespace HelperLib.DAL
             }
             else
             {
-                dbConfig = new DBConfiguration(connectionString, DatabaseEngine.MsSql);
+                dbConfig = new DBConfiguration(connectionString, DatabaseEngine.SqlServer);
             }
         }
         public MSDataTier()

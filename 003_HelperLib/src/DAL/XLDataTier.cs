@@ -212,7 +212,7 @@ namespace HelperLib.DAL
                 // Columns with a blank Tag are left out, so the result holds only tagged columns
                 // in list order. The alias is DisplayName with dots turned to underscores, because
                 // a dot is not valid in a Jet alias.
-                if (!C.IsBlank(columnInfo.Tag))
+                if (!ValueConverter.IsBlank(columnInfo.Tag))
                 {
                     string tag = '[' + columnInfo.Tag.Replace("]", string.Empty) + ']';
                     // If a cell's text starts with "=", the column yields Val() of the cell, or 0

@@ -28,13 +28,12 @@ namespace HelperLib.Data
             {
                 return null;
             }
-            // When the requested page reaches past the table end, the size is computed as start +
-            // recordCount - Rows.Count. For example, 10 rows with pageIndex 3 and recordCount 3
-            // gives 9 + 3 - 10 = 2, and the loop then copies rows 9 and 10. Row 10 does not exist,
-            // so the copy throws.
+            // When the requested page reaches past the table end, it holds the rows that remain,
+            // Rows.Count - start. For example, 10 rows with pageIndex 3 and recordCount 3 gives
+            // 10 - 9 = 1, and the loop copies row 9 alone.
             DataRow[] rows = new DataRow[
                 pageIndex * recordCount + recordCount >= dt.Rows.Count ?
-                    pageIndex * recordCount + recordCount - dt.Rows.Count :
+                    dt.Rows.Count - pageIndex * recordCount :
                     recordCount];
             // The first row of the page is pageIndex * recordCount. For example, page 2 with 20
             // rows per page starts at row 40.
@@ -172,7 +171,7 @@ namespace HelperLib.Data
                         // queries that carry a total row number.
                         if (indexColumnIndex > -1)
                         {
-                            recordCount = C.Int(dr["__RN"]);
+                            recordCount = ValueConverter.Int(dr["__RN"]);
                         }
                         else
                         {
@@ -286,7 +285,7 @@ namespace HelperLib.Data
                         {
                             // Every other value goes through C.JSEncode, which decides its JSON
                             // form.
-                            val = C.JSEncode(dr[c]) + ", ";
+                            val = ValueConverter.JSEncode(dr[c]) + ", ";
                         }
                         // AppendLine leaves a newline after each ", ". The Trim below must run
                         // before Trim(',') can strip the last comma.
@@ -374,7 +373,7 @@ namespace HelperLib.Data
                         }
                         else
                         {
-                            val = C.JSEncode(dr[c]) + ", ";
+                            val = ValueConverter.JSEncode(dr[c]) + ", ";
                         }
                         jsons.AppendLine(val);
                     }
@@ -460,7 +459,7 @@ namespace HelperLib.Data
                         }
                         else
                         {
-                            val = C.JSEncode(dr[c]) + ", ";
+                            val = ValueConverter.JSEncode(dr[c]) + ", ";
                         }
                         jsons.AppendLine(val);
                     }

@@ -77,7 +77,7 @@ namespace HelperLib.Data
                     for (int j = 0; j < ag.Length; j++)
                     {
                         HashSet<LiteRow> temp = null;
-                        dict.TryGetValue(HelperLib.Conversion.C.Str(ag[j]), out temp);
+                        dict.TryGetValue(HelperLib.Conversion.ValueConverter.Str(ag[j]), out temp);
                         if (j == 0)
                         {
                             // The first hit is cloned so that later UnionWith and IntersectWith
@@ -96,7 +96,7 @@ namespace HelperLib.Data
                 else
                 {
                     // For a single value the stored set itself is returned, without a clone.
-                    dict.TryGetValue(HelperLib.Conversion.C.Str(data[i]), out rowCollection);
+                    dict.TryGetValue(HelperLib.Conversion.ValueConverter.Str(data[i]), out rowCollection);
                 }
                 if (rowCollection == null)
                 {
@@ -243,13 +243,13 @@ namespace HelperLib.Data
             HashSet<LiteRow> rowCol = null;
             // Values are keyed by their C.Str text, so values that convert to the same string
             // share an entry.
-            dict.TryGetValue(HelperLib.Conversion.C.Str(lr[colName]), out rowCol);
+            dict.TryGetValue(HelperLib.Conversion.ValueConverter.Str(lr[colName]), out rowCol);
             if (rowCol == null)
             {
                 rowCol = new HashSet<LiteRow>();
             }
             rowCol.Add(lr);
-            dict[HelperLib.Conversion.C.Str(lr[colName])] = rowCol;
+            dict[HelperLib.Conversion.ValueConverter.Str(lr[colName])] = rowCol;
         }
 
         private void RemoveFromIndex(LiteRow lr)
@@ -265,7 +265,7 @@ namespace HelperLib.Data
         {
             Dictionary<string, HashSet<LiteRow>> dict = _indexes[colName];
             HashSet<LiteRow> rowCol = null;
-            dict.TryGetValue(HelperLib.Conversion.C.Str(lr[colName]), out rowCol);
+            dict.TryGetValue(HelperLib.Conversion.ValueConverter.Str(lr[colName]), out rowCol);
             // A missing entry leaves nothing to remove. The new empty set is never stored, so the
             // dictionary is unchanged.
             if (rowCol == null)
@@ -279,7 +279,7 @@ namespace HelperLib.Data
         {
             Dictionary<string, HashSet<LiteRow>> dict = _indexes[colName];
             HashSet<LiteRow> rowCol = null;
-            dict.TryGetValue(HelperLib.Conversion.C.Str(origValue), out rowCol);
+            dict.TryGetValue(HelperLib.Conversion.ValueConverter.Str(origValue), out rowCol);
             if (rowCol == null)
             {
                 rowCol = new HashSet<LiteRow>();
@@ -319,13 +319,12 @@ namespace HelperLib.Data
         internal void UpdateCell(LiteRow lr, string colName, object value, object origValue)
         {
             // The index is untouched when the value is unchanged or the column is not indexed.
-            if (HelperLib.Conversion.C.Eq(origValue, value) || !_indexes.ContainsKey(colName))
+            if (HelperLib.Conversion.ValueConverter.Eq(origValue, value) || !_indexes.ContainsKey(colName))
             {
                 return;
             }
-            // The removal is keyed by the new value, not origValue, so the row stays in the set
-            // for its old value.
-            RemoveFromIndex(lr, colName, value);
+            // The row leaves the set for its old value and joins the set for its new one.
+            RemoveFromIndex(lr, colName, origValue);
             AddToIndex(lr, colName);
         }
 

@@ -22,7 +22,7 @@ namespace HelperLib.DatabaseCompare
             // A length of -1 is stored as "MAX"; a uniqueidentifier length is halved, so 16
             // becomes 8. Anything else is kept as given.
             this.length = length == "-1" ? "MAX" : 
-                type.ToLower() == "uniqueidentifier" ? (HelperLib.Conversion.C.Int(length)/2).ToString() : 
+                type.ToLower() == "uniqueidentifier" ? (HelperLib.Conversion.ValueConverter.Int(length)/2).ToString() : 
                 length;
             this.isNull = isNull;
             this.status = status;

@@ -293,7 +293,7 @@ namespace HelperLib.WebControls.Validator
                     dataType == typeof(float) ||
                     dataType == typeof(short))
                 {
-                    if (rule.Sign == InputRule.CompareSign.Equals && inputValue.C2Dbl() != compareValue.C2Dbl())
+                    if (rule.Sign == InputRule.CompareSign.Equal && inputValue.C2Dbl() != compareValue.C2Dbl())
                     {
                         scr = rule.Title + " must be equal with " + rule.CompareTitle + ".";
                     }
@@ -325,7 +325,7 @@ namespace HelperLib.WebControls.Validator
                     // These are nullable comparisons. If either date fails to parse, every
                     // relational operator returns false, so the ordering checks never fail. Equals
                     // fails when only one side is null.
-                    if (rule.Sign == InputRule.CompareSign.Equals && date1 != date2)
+                    if (rule.Sign == InputRule.CompareSign.Equal && date1 != date2)
                     {
                         scr = rule.Title + " must be equal with " + rule.CompareTitle + ".";
                     }

@@ -1,0 +1,7 @@
+namespace HelperLib.Data
+{
+    public enum DatabaseEngine
+    {
+        SqlServer
+    }
+}
