@@ -98,7 +98,7 @@ namespace ERP_Serialize
                     conString = conString + "uid=" + Globals.DbConnection.UserName + "; pwd=" + Globals.DbConnection.Password + ";";
 
 
-                HCfg.CreateDBConfiguration(conString, DatabaseEngine.MSSql);
+                HCfg.CreateDBConfiguration(conString, DatabaseEngine.SqlServer);
                 MSDataTier dt = new MSDataTier();
                 // The query returns one result set per table in a fixed order; each is preceded by
                 // a comment naming its table.
@@ -148,7 +148,7 @@ namespace ERP_Serialize
                         String encriptedFilePath = threadFileFolderPath + "\\AppInfo.meta";
                         // Only the encrypted copy ships; the plain XML is deleted immediately
                         // after encryption.
-                        C.EncryptFile(appInfoFilePath, encriptedFilePath, AppManager.Salt, AppManager.Pwd);
+                        ValueConverter.EncryptFile(appInfoFilePath, encriptedFilePath, AppManager.Salt, AppManager.Pwd);
                         File.Delete(appInfoFilePath);
 
                         // The archive is written next to the staging folder, so it is not itself
@@ -313,7 +313,7 @@ namespace ERP_Serialize
             Boolean b = Globals.DbConnection.TestConnection(out msg);
             if (b)
             {
-                HCfg.CreateDBConfiguration(con, DatabaseEngine.MSSql);
+                HCfg.CreateDBConfiguration(con, DatabaseEngine.SqlServer);
                 MSDataTier dt = new MSDataTier();
                 XmlNode appNode = document.SelectSingleNode("//Application");
                 // The application must exist and be system defined; otherwise no items are listed

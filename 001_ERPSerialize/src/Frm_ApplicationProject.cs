@@ -48,15 +48,15 @@ namespace ERP_Serialize
                 _Doc.Load(filePath);
 
                 XmlNode _ProjectNode = _Doc.SelectSingleNode("Project");
-                string ProjectType = C.Attr(_ProjectNode, "Type");
+                string ProjectType = ValueConverter.Attr(_ProjectNode, "Type");
 
                 XmlNode ApplicationNode = _Doc.SelectSingleNode("//Application");
-                string AppID = C.Attr(ApplicationNode, "ID");
+                string AppID = ValueConverter.Attr(ApplicationNode, "ID");
 
-                txtAppName.Text = C.Attr(ApplicationNode, "Name");
-                txtAppCode.Text = C.Attr(ApplicationNode, "Code");
-                txtDescription.Text = C.Attr(ApplicationNode, "Description");
-                txtVersion.Text = C.Attr(ApplicationNode, "Version");
+                txtAppName.Text = ValueConverter.Attr(ApplicationNode, "Name");
+                txtAppCode.Text = ValueConverter.Attr(ApplicationNode, "Code");
+                txtDescription.Text = ValueConverter.Attr(ApplicationNode, "Description");
+                txtVersion.Text = ValueConverter.Attr(ApplicationNode, "Version");
                 txtAppCode.Enabled = false;
 
                 lbDeploy.Visible = true;
@@ -119,11 +119,11 @@ namespace ERP_Serialize
                 XmlDocument _doc = new XmlDocument();
                 _doc.Load(filePath);
                 XmlNode ApplicationNode = _doc.SelectSingleNode("//Application");
-                AppID = C.Attr(ApplicationNode, "ID");
-                AppCode = C.Attr(ApplicationNode, "Code");
-                AppName = C.Attr(ApplicationNode, "Name");
-                AppDesc = C.Attr(ApplicationNode, "Description");
-                AppDesc = C.Attr(ApplicationNode, "Version");
+                AppID = ValueConverter.Attr(ApplicationNode, "ID");
+                AppCode = ValueConverter.Attr(ApplicationNode, "Code");
+                AppName = ValueConverter.Attr(ApplicationNode, "Name");
+                AppDesc = ValueConverter.Attr(ApplicationNode, "Description");
+                AppDesc = ValueConverter.Attr(ApplicationNode, "Version");
 
                 if (AppName != txtAppName.Text.C2Str())
                 {
@@ -175,7 +175,7 @@ namespace ERP_Serialize
 
             dataString += "</Project>";
 
-            HCfg.CreateDBConfiguration(cstring, HelperLib.Data.DatabaseEngine.MSSQL);
+            HCfg.CreateDBConfiguration(cstring, HelperLib.Data.DatabaseEngine.SqlServer);
             MSDataTier obj = new MSDataTier();
 
             string query = " select appcode from tbl_meta_application where appcode = '" + AppCode.C2StrDBSafe() + "' ";
