@@ -1,0 +1,4 @@
+// Helper functions for expressions, reached as Fn.
+Fn = {
+    JScriptMode: false
+};
