@@ -221,7 +221,7 @@ namespace HelperLib.DAL
                 //assigning proper table name
                 if (command.CommandType == CommandType.Text)
                 {
-                    string pattern = @"FROM\s[\[\d\w\]\.]+\s|FROM\s[\[\d\w\]\.]+[0-9]*\s|FROM\s[\[\d\w\]\.]+[a-zA-Z]*\s|JOIN\s[\[\d\w\]\.]+\s|JOIN\s[\[\d\w\]\.]+[0-9]*\s|JOIN\s[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=delete\s)[\[\d\w\]\.]+\s|(?<=delete\s)[\[\d\w\]\.]+[0-9]*\s|(?<=delete\s)[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=update\s)[\[\d\w\]\.]+\s|(?<=update\s)[\[\d\w\]\.]+[0-9]*\s|(?<=update\s)[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=insert\sinto\s)[\[\d\w\]\.]+\s|(?<=insert\sinto\s)[\[\d\w\]\.]+[0-9]*\s|(?<=insert\sinto\s)[\[\d\w\]\.]+[a-zA-Z]*\s";
+                    string pattern = @"--\[\w+\]|FROM\s[\[\d\w\]\.]+\s|FROM\s[\[\d\w\]\.]+[0-9]*\s|FROM\s[\[\d\w\]\.]+[a-zA-Z]*\s|JOIN\s[\[\d\w\]\.]+\s|JOIN\s[\[\d\w\]\.]+[0-9]*\s|JOIN\s[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=delete\s)[\[\d\w\]\.]+\s|(?<=delete\s)[\[\d\w\]\.]+[0-9]*\s|(?<=delete\s)[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=update\s)[\[\d\w\]\.]+\s|(?<=update\s)[\[\d\w\]\.]+[0-9]*\s|(?<=update\s)[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=insert\sinto\s)[\[\d\w\]\.]+\s|(?<=insert\sinto\s)[\[\d\w\]\.]+[0-9]*\s|(?<=insert\sinto\s)[\[\d\w\]\.]+[a-zA-Z]*\s";
                     Regex rg = new Regex(pattern);
                     MatchCollection matches = rg.Matches(strsql);
                     if (ds.Tables.Count != matches.Count)

@@ -1,0 +1,299 @@
+// Stand-in for SQL Server, which can't be had here. A small server that listens on 127.0.0.1,
+// speaks the TDS protocol that System.Data.SqlClient sends (pre-login without encryption, login,
+// SQL batches, RPC calls, transaction requests and bulk load) and runs the T-SQL on SQLite.
+// Each database is one SQLite file in the data folder; NAME=script.sql creates database NAME from
+// a T-SQL script when its file does not exist yet.
+//
+// Usage: SqlServer <port> <data folder> <user> <password> [NAME=script.sql ...]
+// Port 0 takes a free port. It prints "Listening on 127.0.0.1:<port>" once it listens.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Microsoft.Data.Sqlite;
+
+namespace SqlServerStandIn;
+
+static class Program
+{
+    public static string DataFolder, User, Password;
+    public static readonly Dictionary<string, string> Scripts = new(StringComparer.OrdinalIgnoreCase);
+    private static readonly object CreateLock = new();
+
+    static int Main(string[] args)
+    {
+        if (args.Length < 4)
+        {
+            Console.Error.WriteLine("Usage: SqlServer <port> <data folder> <user> <password> [NAME=script.sql ...]");
+            return 2;
+        }
+        DataFolder = Path.GetFullPath(args[1]);
+        User = args[2];
+        Password = args[3];
+        foreach (var pair in args.Skip(4))
+        {
+            int eq = pair.IndexOf('=');
+            Scripts[pair.Substring(0, eq)] = Path.GetFullPath(pair.Substring(eq + 1));
+        }
+        Directory.CreateDirectory(DataFolder);
+        var listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
+        listener.Start();
+        Console.WriteLine("Listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+        while (true)
+        {
+            var client = listener.AcceptTcpClient();
+            new Thread(() => new Session(client).Run()) { IsBackground = true }.Start();
+        }
+    }
+
+    /// <summary>Opens a database, creating it from its script the first time. Null if there is no such database.</summary>
+    public static SqliteConnection Open(string name)
+    {
+        if (!Regex.IsMatch(name, @"^\w+$")) return null;
+        string file = Path.Combine(DataFolder, name.ToLowerInvariant() + ".db");
+        lock (CreateLock)
+        {
+            if (!File.Exists(file))
+            {
+                if (!Scripts.TryGetValue(name, out var script)) return null;
+                using (var create = Connect(file))
+                {
+                    Engine.CreateCatalog(create);
+                    new Engine(create).Run(File.ReadAllText(script), new(StringComparer.OrdinalIgnoreCase), null, false);
+                }
+                SqliteConnection.ClearAllPools();
+            }
+        }
+        return Connect(file);
+    }
+
+    private static SqliteConnection Connect(string file)
+    {
+        var db = new SqliteConnection("Data Source=" + file + ";Default Timeout=30;Pooling=False");
+        db.Open();
+        return db;
+    }
+}
+
+/// <summary>One client connection.</summary>
+sealed class Session(TcpClient client)
+{
+    private readonly TdsStream tds = new(client.GetStream());
+    private SqliteConnection db;
+    private Engine engine;
+    private long transactionId;
+    private (string Table, List<string> Columns)? bulkTarget;
+    private const byte Reply = 0x04;
+
+    public void Run()
+    {
+        try
+        {
+            while (tds.Read() is var (type, status, data))
+            {
+                if ((status & 0x18) != 0) engine?.Reset();
+                var reply = new TokenWriter();
+                try
+                {
+                    switch (type)
+                    {
+                        case 0x12: tds.Write(Reply, PreLogin()); continue;
+                        case 0x10: if (!Login(data, reply)) { tds.Write(Reply, reply.ToArray()); return; } break;
+                        case 0x01: Batch(data, reply); break;
+                        case 0x03: Rpc(data, reply); break;
+                        case 0x0E: Transaction(data, reply); break;
+                        case 0x07: BulkLoad(data, reply); break;
+                        case 0x06: reply.Done(TokenWriter.DoneToken, TokenWriter.DoneAttention, 0, 0); break;
+                        default: return;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    var error = ex as SqlError ?? new SqlError(50000, ex.Message);
+                    reply.Error(error.Number, 1, error.Severity, error.Message);
+                    reply.Done(type == 0x03 ? TokenWriter.DoneProc : TokenWriter.DoneToken, TokenWriter.DoneError, 0, 0);
+                }
+                tds.Write(Reply, reply.ToArray());
+            }
+        }
+        catch (IOException) { }
+        finally
+        {
+            db?.Dispose();
+            client.Close();
+        }
+    }
+
+    /// <summary>Answers that encryption is not supported, so nothing after it is encrypted.</summary>
+    private static byte[] PreLogin()
+    {
+        byte[][] options = [[11, 0, 0x08, 0x34, 0, 0], [2], [0], [0]];
+        byte[] ids = [0, 1, 2, 4];
+        var ms = new MemoryStream();
+        int offset = options.Length * 5 + 1;
+        for (int i = 0; i < options.Length; i++)
+        {
+            ms.Write([ids[i], (byte)(offset >> 8), (byte)offset, 0, (byte)options[i].Length]);
+            offset += options[i].Length;
+        }
+        ms.WriteByte(0xFF);
+        foreach (var o in options) ms.Write(o);
+        return ms.ToArray();
+    }
+
+    private static string LoginString(byte[] data, int at)
+    {
+        int offset = BitConverter.ToUInt16(data, at), length = BitConverter.ToUInt16(data, at + 2);
+        return Encoding.Unicode.GetString(data, offset, length * 2);
+    }
+
+    private bool Login(byte[] data, TokenWriter reply)
+    {
+        string user = LoginString(data, 40), database = LoginString(data, 68);
+        int pwOffset = BitConverter.ToUInt16(data, 44), pwLength = BitConverter.ToUInt16(data, 46) * 2;
+        var pw = new byte[pwLength];
+        for (int i = 0; i < pwLength; i++)
+        {
+            byte b = (byte)(data[pwOffset + i] ^ 0xA5);
+            pw[i] = (byte)((b << 4) | (b >> 4));
+        }
+        string password = Encoding.Unicode.GetString(pw);
+        if ((data[25] & 0x80) != 0)
+            return Fail(reply, 18452, 14, "Login failed. The login is from an untrusted domain and cannot be used with Integrated authentication.");
+        if (user != Program.User || password != Program.Password)
+            return Fail(reply, 18456, 14, $"Login failed for user '{user}'.");
+        if (database == "") database = "master";
+        db = Program.Open(database);
+        if (db == null)
+            return Fail(reply, 4060, 11, $"Cannot open database \"{database}\" requested by the login. The login failed.");
+        engine = new Engine(db);
+        reply.EnvChange(1, database, "master");
+        reply.EnvChange(7, TdsType.DefaultCollation, []);
+        reply.EnvChange(4, TdsStream.PacketSize.ToString(), BitConverter.ToInt32(data, 8).ToString());
+        reply.LoginAck("Microsoft SQL Server", [11, 0, 0x08, 0x34]);
+        reply.Done(TokenWriter.DoneToken, 0, 0, 0);
+        return true;
+    }
+
+    private static bool Fail(TokenWriter reply, int number, byte severity, string message)
+    {
+        reply.Error(number, 1, severity, message);
+        reply.Done(TokenWriter.DoneToken, TokenWriter.DoneError, 0, 0);
+        return false;
+    }
+
+    private static readonly Regex InsertBulk = new(@"^\s*insert\s+bulk\s+(?<table>\S+)\s*\(", RegexOptions.IgnoreCase);
+
+    private void Batch(byte[] data, TokenWriter reply)
+    {
+        int headers = BitConverter.ToInt32(data, 0);
+        string sql = Encoding.Unicode.GetString(data, headers, data.Length - headers);
+        var bulk = InsertBulk.Match(sql);
+        if (bulk.Success)
+        {
+            bulkTarget = (bulk.Groups["table"].Value.Split('.').Last().Trim('[', ']'), null);
+        }
+        else
+        {
+            engine.Run(sql, new(StringComparer.OrdinalIgnoreCase), reply, false);
+        }
+        reply.Done(TokenWriter.DoneToken, 0, 0, 0);
+    }
+
+    /// <summary>sp_executesql with its parameters, or a stored procedure by name.</summary>
+    private void Rpc(byte[] data, TokenWriter reply)
+    {
+        var r = new BinaryReader(new MemoryStream(data), Encoding.Unicode);
+        r.BaseStream.Position = r.ReadInt32();
+        int nameLength = r.ReadUInt16();
+        string proc = nameLength == 0xFFFF ? (r.ReadUInt16() == 10 ? "sp_executesql" : "?") : new string(r.ReadChars(nameLength));
+        r.ReadUInt16();
+        var args = new List<(string Name, Variable Value, bool Output)>();
+        while (r.BaseStream.Position < data.Length)
+        {
+            string name = new string(r.ReadChars(r.ReadByte()));
+            bool output = (r.ReadByte() & 1) != 0;
+            var type = TdsType.Read(r, out bool isFixed);
+            args.Add((name == "" ? null : name, new Variable(type.ReadValue(r, isFixed), type), output));
+        }
+        int status = 0;
+        proc = proc.Split('.').Last().Trim('[', ']');
+        if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
+        {
+            var vars = new Dictionary<string, Variable>(StringComparer.OrdinalIgnoreCase);
+            foreach (var a in args.Skip(2)) vars[a.Name] = a.Value;
+            engine.Run((string)args[0].Value.Value, vars, reply, true);
+        }
+        else
+        {
+            status = engine.CallProcedure(proc, args.Select(a => (a.Name, a.Value)).ToList());
+            reply.ReturnStatus(status);
+        }
+        for (int i = 0; i < args.Count; i++)
+        {
+            if (args[i].Output) reply.ReturnValue((ushort)i, args[i].Name, args[i].Value.Type, args[i].Value.Value);
+        }
+        reply.Done(TokenWriter.DoneProc, 0, 0, 0);
+    }
+
+    private void Transaction(byte[] data, TokenWriter reply)
+    {
+        int request = BitConverter.ToUInt16(data, BitConverter.ToInt32(data, 0));
+        switch (request)
+        {
+            case 5:
+                engine.Begin();
+                reply.EnvChange(8, BitConverter.GetBytes(++transactionId), []);
+                break;
+            case 7:
+            case 8:
+                engine.End(request == 7);
+                reply.EnvChange((byte)(request == 7 ? 9 : 10), [], BitConverter.GetBytes(transactionId));
+                break;
+            default:
+                throw new SqlError(50000, $"Transaction request {request} is not supported.");
+        }
+        reply.Done(TokenWriter.DoneToken, 0, 0, 0);
+    }
+
+    /// <summary>The rows of a bulk load, after "insert bulk" named their table.</summary>
+    private void BulkLoad(byte[] data, TokenWriter reply)
+    {
+        if (bulkTarget == null) throw new SqlError(4807, "The bulk load has no \"insert bulk\" before it.");
+        var r = new BinaryReader(new MemoryStream(data), Encoding.Unicode);
+        var columns = new List<(string Name, TdsType Type, bool Fixed)>();
+        var rows = new List<object[]>();
+        while (r.BaseStream.Position < data.Length)
+        {
+            byte token = r.ReadByte();
+            if (token == 0x81)
+            {
+                int count = r.ReadUInt16();
+                for (int i = 0; i < count; i++)
+                {
+                    r.ReadUInt32(); r.ReadUInt16();
+                    var type = TdsType.Read(r, out bool isFixed);
+                    if (type.Type is TdsType.Text or TdsType.NText or TdsType.Image)
+                    {
+                        int parts = r.ReadByte();
+                        for (int p = 0; p < parts; p++) r.ReadChars(r.ReadUInt16());
+                    }
+                    columns.Add((new string(r.ReadChars(r.ReadByte())), type, isFixed));
+                }
+            }
+            else if (token == 0xD1)
+            {
+                rows.Add(columns.Select(c => c.Type.ReadValue(r, c.Fixed)).ToArray());
+            }
+            else break;
+        }
+        long inserted = engine.BulkInsert(bulkTarget.Value.Table, columns.Select(c => c.Name).ToList(), rows);
+        bulkTarget = null;
+        reply.Done(TokenWriter.DoneToken, TokenWriter.DoneCount, 0xC3, inserted);
+    }
+}
