@@ -204,8 +204,8 @@ namespace ERP_Serialize
             {
                 try
                 {
-                    String fileName = otherFolderPath.Substring(otherFolderPath.LastIndexOf("\\") + 1);
-                    String sourcePath = otherFolderPath.Substring(0, otherFolderPath.LastIndexOf("\\") + 1);
+                    String fileName = System.IO.Path.GetFileName(otherFolderPath);
+                    String sourcePath = System.IO.Path.GetDirectoryName(otherFolderPath);
                     String sourceFolderName = folderName;
 
                     String sourceFile = System.IO.Path.Combine(sourcePath, fileName);

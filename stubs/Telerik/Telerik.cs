@@ -229,7 +229,12 @@ namespace Telerik.WinControls.UI
         {
             base.OnCellValueChanged(e);
             if (CellValueChanged == null || e.RowIndex < 0 || e.ColumnIndex < 0) return;
-            CellValueChanged(this, new GridViewCellEventArgs(new GridViewDataColumn(base.Columns[e.ColumnIndex]), this[e.ColumnIndex, e.RowIndex].Value));
+            // A bound cell's new value is read from its row: Mono's grid raises this event before
+            // the cell shows a value that was set in code.
+            DataGridViewColumn column = base.Columns[e.ColumnIndex];
+            System.Data.DataRowView bound = base.Rows[e.RowIndex].DataBoundItem as System.Data.DataRowView;
+            object value = bound != null && column.DataPropertyName != "" ? bound[column.DataPropertyName] : this[e.ColumnIndex, e.RowIndex].Value;
+            CellValueChanged(this, new GridViewCellEventArgs(new GridViewDataColumn(column), value));
         }
         public void BeginInit() { }
         public void EndInit() { }

@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using BackEnd.Tests.SqlServer;
+using ERP_Serialize;
+using ERP_Serialize.Globals;
+using HelperLib.Conversion;
+using HelperLib.DAL;
+using ICSharpCode.SharpZipLib.Zip;
+using Telerik.WinControls.UI;
+using Xunit;
+
+namespace BackEnd.Tests.ERP
+{
+    [Collection("SqlServer")]
+    public class ProgramJobTests : IDisposable
+    {
+        private readonly SqlServerFixture server;
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "erp-" + Guid.NewGuid().ToString("N"));
+        private readonly MdiMain main = new MdiMain();
+
+        public ProgramJobTests(SqlServerFixture server)
+        {
+            this.server = server;
+            Directory.CreateDirectory(dir);
+            main.Show();
+        }
+
+        public void Dispose()
+        {
+            main.Dispose();
+            Directory.Delete(dir, true);
+        }
+
+        private MSDataTier Db()
+        {
+            return new MSDataTier(server.ConnectionString("erp3"));
+        }
+
+        private void Menu(params string[] path)
+        {
+            ToolStripItemCollection items = main.Controls.OfType<RadMenu>().Single().Items;
+            ToolStripMenuItem item = null;
+            foreach (string text in path)
+            {
+                item = items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
+                items = item.DropDownItems;
+            }
+            item.PerformClick();
+        }
+
+        private static void Set(Control form, string name, string text)
+        {
+            Ui.Find<Control>(form, name).Text = text;
+        }
+
+        private static void Click(Control form, string name)
+        {
+            Ui.Find<Button>(form, name).PerformClick();
+        }
+
+        private static void ClickLink(Control form, string name)
+        {
+            var link = Ui.Find<LinkLabel>(form, name);
+            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+        }
+
+        private Action<DatabaseConfiguration> Connect(string database = "erp3", string password = SqlServerFixture.Password, string user = SqlServerFixture.User)
+        {
+            return dc =>
+            {
+                Set(dc, "txtServer", server.Server);
+                Set(dc, "txtDatabase", database);
+                Set(dc, "txtUserName", user);
+                Set(dc, "txtDbPassword", password);
+                Click(dc, "btnSave");
+            };
+        }
+
+        private void AddApplication(string id, string code)
+        {
+            Assert.True(Db().Execute("insert into tbl_meta_application (application_pid, appcode, appname, AppDescription, systemdefined) values ('"
+                + id + "', '" + code + "', 'Name of " + code + "', 'about " + code + "', 1)"));
+        }
+
+        private string ProjectFile(string name, string type, string application, string modules, string password = SqlServerFixture.Password)
+        {
+            string path = Path.Combine(dir, name + ".prj");
+            File.WriteAllText(path, "<Project Version='1.0' Name='" + name + "' Type='" + type + "'>" + application.Replace("<Modules/>", "<Modules>" + modules + "</Modules>")
+                + "<Connection Server='" + server.Server + "' Database='erp3' Uid='" + SqlServerFixture.User + "' Pwd='" + password + "' Trusted= 'No'  /></Project>");
+            return path;
+        }
+
+        [Fact]
+        public void DatabaseConfigurationChecksSavesAndTests()
+        {
+            var run = new Ui()
+                .On<DatabaseConfiguration>(dc => { Set(dc, "txtServer", ""); Click(dc, "btnSave"); }).Message()
+                .On<DatabaseConfiguration>(dc => { Set(dc, "txtServer", server.Server); Set(dc, "txtDatabase", ""); Click(dc, "btnSave"); }).Message()
+                .On<DatabaseConfiguration>(dc => { Set(dc, "txtDatabase", "erp3"); Set(dc, "txtUserName", ""); Click(dc, "btnSave"); }).Message()
+                .On<DatabaseConfiguration>(dc => { Set(dc, "txtUserName", "sa"); Set(dc, "txtDbPassword", ""); Click(dc, "btnSave"); }).Message()
+                .On<DatabaseConfiguration>(dc =>
+                {
+                    Ui.Find<RadCheckBox>(dc, "chkTrusted").Checked = true;
+                    Assert.False(Ui.Find<RadTextBox>(dc, "txtUserName").Enabled);
+                    Click(dc, "btnSave");
+                }).Message()
+                .On<DatabaseConfiguration>(dc => { Ui.Find<RadCheckBox>(dc, "chkTrusted").Checked = false; Connect(password: "wrong")(dc); }).Message()
+                .On<DatabaseConfiguration>(Connect(database: "nodb")).Message()
+                .On<DatabaseConfiguration>(Connect())
+                .On<Frm_ApplicationProject>(f => f.Close());
+            DbConnection.Server = "";
+            run.Run(() => Menu("Project", "New Project", "Application Project"));
+
+            Assert.Equal(new[] { "Enter server name.", "Enter database name.", "Enter database username.", "Enter database password." }, run.Messages.Take(4));
+            Assert.DoesNotContain("Enter", run.Messages[4]);
+            Assert.StartsWith("Login failed for user 'sa'.", run.Messages[5]);
+            Assert.StartsWith("Cannot open database \"nodb\" requested by the login.", run.Messages[6]);
+            Assert.Equal(new[] { server.Server, "erp3", "sa", SqlServerFixture.Password }, new[] { DbConnection.Server, DbConnection.Database, DbConnection.UserName, DbConnection.Password });
+            Assert.Null(Ui.Open<DatabaseConfiguration>());
+        }
+    
+        [Fact]
+        public void NewApplicationProject()
+        {
+            AddApplication("App_Existing", "EXIST");
+            string prj = Path.Combine(dir, "Billing.prj");
+            Action<Frm_ApplicationProject> fill(string project, string code, string name, string version) => f =>
+            {
+                Set(f, "txtProjectName", project);
+                Set(f, "txtAppCode", code);
+                Set(f, "txtAppName", name);
+                Set(f, "txtVersion", version);
+                Set(f, "txtDescription", "Bills and payments");
+                Click(f, "btnSave");
+            };
+            var ui = new Ui()
+                .On(Connect())
+                .On(fill("", "BIL", "Billing App", "1.0.0")).Message()
+                .On(fill("Billing", "", "Billing App", "1.0.0")).Message()
+                .On(fill("Billing", "BIL", "", "1.0.0")).Message()
+                .On(fill("Billing", "BIL", "Billing App", "")).Message()
+                .On(fill("Billing", "BIL", "Billing App", "1.0")).Message()
+                .On(fill("Billing", "EXIST", "Billing App", "1.0.0")).Message()
+                .On(fill("Billing", "BIL", "Billing App", "1.2.3")).File(prj);
+            ui.Run(() => Menu("Project", "New Project", "Application Project"));
+
+            Assert.Equal(new[] { "Enter Project Name.", "Enter Application Code.", "Enter Application Name.", "Enter Application Version.",
+                "Please enter valid version text.", "Application Code already exists, Please enter other application code." }, ui.Messages);
+            DataTable row = Db().GetDataTable("select * from tbl_meta_application where application_pid = 'App_BillingApp'", null);
+            Assert.Equal(new object[] { "App_BillingApp", "BIL", "Billing App", "Bills and payments", true }, row.Rows[0].ItemArray);
+            var doc = new XmlDocument();
+            doc.Load(prj);
+            Assert.Equal("Billing", doc.SelectSingleNode("Project/@Name").Value);
+            Assert.Equal("Application", doc.SelectSingleNode("Project/@Type").Value);
+            XmlNode app = doc.SelectSingleNode("//Application");
+            Assert.Equal(new[] { "Billing App", "BIL", "App_BillingApp", "1.2.3", "Bills and payments" },
+                new[] { "Name", "Code", "ID", "Version", "Description" }.Select(a => app.Attributes[a].Value));
+            XmlNode conn = doc.SelectSingleNode("//Connection");
+            Assert.Equal(new[] { server.Server, "erp3", "sa", SqlServerFixture.Password, "No" },
+                new[] { "Server", "Database", "Uid", "Pwd", "Trusted" }.Select(a => conn.Attributes[a].Value));
+        }
+
+        /// <summary>
+        /// Adds a module row to the grid's table, then enters its cells through the grid. (Mono's grid
+        /// adds blank rows to its table when the current cell moves, so the test does not move it.)
+        /// </summary>
+        private static void TypeModule(RadGridView grid, string name, string version, string description)
+        {
+            var table = (DataTable)grid.DataSource;
+            table.Rows.Add();
+            Application.DoEvents();
+            int row = table.Rows.Count - 1;
+            grid.Rows[row].Cells[1].Value = name;
+            grid.Rows[row].Cells[2].Value = version;
+            grid.Rows[row].Cells[3].Value = description;
+        }
+
+        [Fact]
+        public void NewModuleProject()
+        {
+            AddApplication("App_Stock", "STK");
+            string prj = Path.Combine(dir, "Stock.prj");
+            int apps = Convert.ToInt32(Db().GetValue("select count(*) from tbl_meta_application", null));
+            var ui = new Ui()
+                .On(Connect())
+                .On<Frm_ModuleProject>(f =>
+                {
+                    var ddl = Ui.Find<RadDropDownList>(f, "ddlApps");
+                    Assert.Equal(apps, ddl.Items.Count);
+                    Assert.Equal(0, ddl.SelectedIndex);
+                    ddl.SelectedValue = "App_Stock";
+                    Set(f, "txtProjectName", "Stock");
+                    var grid = Ui.Find<RadGridView>(f, "gvModuleList");
+                    TypeModule(grid, "Stock Moves", "1.0.0", "Moves between stores");
+                    TypeModule(grid, "Counts", "2.1.0", "Stock taking");
+                    Click(f, "btnSave");
+                }).File(prj);
+            ui.Run(() => Menu("Project", "New Project", "Module Project"));
+
+            DataTable rows = Db().GetDataTable("select module_pid, application_fid, modulename, ModuleDescription, systemdefined, isolated from tbl_meta_modules where application_fid = 'App_Stock' order by module_pid", null);
+            Assert.Equal(new object[] { "Module_Counts", "App_Stock", "Counts", "Stock taking", true, true }, rows.Rows[0].ItemArray);
+            Assert.Equal("Module_StockMoves", rows.Rows[1]["module_pid"]);
+            var doc = new XmlDocument();
+            doc.Load(prj);
+            Assert.Equal("Modules", doc.SelectSingleNode("Project/@Type").Value);
+            Assert.Equal("STK", doc.SelectSingleNode("//Application/@Code").Value);
+            Assert.Equal(new[] { "Module_StockMoves|1.0.0", "Module_Counts|2.1.0" },
+                doc.SelectNodes("//Module").Cast<XmlNode>().Select(m => m.Attributes["ID"].Value + "|" + m.Attributes["Version"].Value));
+        }
+
+        [Fact]
+        public void ModuleVersionsAreChecked()
+        {
+            var ui = new Ui()
+                .On(Connect())
+                .On<Frm_ModuleProject>(f =>
+                {
+                    Set(f, "txtProjectName", "Bad");
+                    TypeModule(Ui.Find<RadGridView>(f, "gvModuleList"), "Bad Module", "1.0", "");
+                }).Message()
+                .On<Frm_ModuleProject>(f => Click(f, "btnSave")).Message()
+                .On<Frm_ModuleProject>(f =>
+                {
+                    var grid = Ui.Find<RadGridView>(f, "gvModuleList");
+                    grid.CurrentCell = grid.Rows[0].Cells[0];
+                    Assert.False(grid.BeginEdit(true));
+                    grid.CurrentCell = grid.Rows[0].Cells[1];
+                    Assert.True(grid.BeginEdit(true));
+                    f.Close();
+                });
+            ui.Run(() => Menu("Project", "New Project", "Module Project"));
+            Assert.Equal(new[] { "Please enter valid version text.", "Not a valid version text in any of the module." }, ui.Messages);
+            Assert.Equal(0, Db().GetValue("select count(*) from tbl_meta_modules where module_pid = 'Module_BadModule'", null));
+        }
+    }
+}
