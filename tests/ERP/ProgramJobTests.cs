@@ -239,5 +239,123 @@ namespace BackEnd.Tests.ERP
             Assert.Equal(new[] { "Please enter valid version text.", "Not a valid version text in any of the module." }, ui.Messages);
             Assert.Equal(0, Db().GetValue("select count(*) from tbl_meta_modules where module_pid = 'Module_BadModule'", null));
         }
+    
+        [Fact]
+        public void LoadExistingProjects()
+        {
+            AddApplication("App_Ledger", "LED");
+            string prj = ProjectFile("Ledger", "Application", "<Application Name='Ledger' Code='LED' ID='App_Ledger' Version='1.0.0' Description='Old'><Modules/></Application>", "");
+            var ui = new Ui()
+                .File(prj)
+                .On<Frm_ApplicationProject>(f =>
+                {
+                    Assert.Equal(new[] { "Ledger", "LED", "1.0.0", "Old" }, new[] { "txtAppName", "txtAppCode", "txtVersion", "txtDescription" }.Select(n => Ui.Find<Control>(f, n).Text));
+                    Assert.False(Ui.Find<Control>(f, "txtAppCode").Enabled);
+                    ClickLink(f, "lbDeploy");
+                })
+                .On<DeployProjects>(d => d.Close())
+                .On<Frm_ApplicationProject>(f => ClickLink(f, "lbCS"))
+                .On<DatabaseConfiguration>(dc => dc.Close())
+                .On<Frm_ApplicationProject>(f =>
+                {
+                    Set(f, "txtAppName", "General Ledger");
+                    Set(f, "txtDescription", "Accounts");
+                    Click(f, "btnSave");
+                });
+            ui.Run(() => Menu("Project", "Load Existing Project"));
+            Assert.Equal(new object[] { "General Ledger", "Accounts" }, Db().GetDataTable("select appname, AppDescription from tbl_meta_application where application_pid = 'App_Ledger'", null).Rows[0].ItemArray);
+            var doc = new XmlDocument();
+            doc.Load(prj);
+            Assert.Equal("Accounts", doc.SelectSingleNode("//Application/@Description").Value);
+            Assert.Equal("General Ledger", doc.SelectSingleNode("//Application/@Name").Value);
+
+            string modules = ProjectFile("Ledger Modules", "Modules", "<Application Name='Ledger' Code='LED' ID='App_Ledger'><Modules/></Application>",
+                "<Module Name='Journals' ID='Module_Journals' Version='1.0.0' Description='Entries' />");
+            string broken = ProjectFile("Broken", "Application", "<Application Name='Ledger' Code='LED' ID='App_Ledger'><Modules/></Application>", "", "wrong");
+            ui = new Ui()
+                .File(modules)
+                .On<Frm_ModuleProject>(f =>
+                {
+                    Assert.Equal("App_Ledger", Ui.Find<RadDropDownList>(f, "ddlApps").SelectedValue);
+                    Assert.Equal(new object[] { "Module_Journals", "Journals", "1.0.0", "Entries" }, ((DataTable)Ui.Find<RadGridView>(f, "gvModuleList").DataSource).Rows[0].ItemArray);
+                    f.Close();
+                });
+            ui.Run(() => Menu("Project", "Load Existing Project"));
+            ui = new Ui().File(broken).Message();
+            ui.Run(() => Menu("Project", "Load Existing Project"));
+            Assert.StartsWith("Login failed for user 'sa'.", ui.Messages[0]);
+            Assert.Null(Ui.Open<Frm_ApplicationProject>());
+        }
+
+        [Fact]
+        public void DeployAnApplicationProject()
+        {
+            AddApplication("App_Payroll", "PAY");
+            Assert.True(Db().Execute("insert into tbl_meta_modules values ('Module_Pay', 'App_Payroll', 'Pay', '', 1, 0); " +
+                "insert into tbl_meta_entities values ('Entity_Slip', 'App_Payroll', null, 1, 0); insert into tbl_meta_entities values ('Entity_Old', 'App_Payroll', null, 1, 1)"));
+            string prj = ProjectFile("Payroll", "Application", "<Application Name='Payroll' Code='PAY' ID='App_Payroll' Version='2.0.1'><Modules/></Application>", "");
+            string extra = Path.Combine(dir, "notes.txt"), thr = Path.Combine(dir, "Payroll.thr");
+            File.WriteAllText(extra, "read me");
+            var ui = new Ui()
+                .File(prj)
+                .On<DeployProjects>(d =>
+                {
+                    Assert.Equal("Payroll", Ui.Find<RadDropDownList>(d, "ddlProjects").SelectedItem.Text);
+                    Click(d, "btnOpen");
+                })
+                .File(extra)
+                .On<DeployProjects>(d => Click(d, "btnCreate"))
+                .File(thr)
+                .Message();
+            ui.Run(() => Menu("Project", "Deploy Project"));
+            Assert.Equal("Successfully done project deployment.", ui.Messages[0]);
+
+            var zip = new ZipFile(thr) { Password = "1234" };
+            Assert.Equal(new[] { "AppInfo.meta", "Thread.inf", "notes.txt" }, zip.Cast<ZipEntry>().Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal));
+            string thread = new StreamReader(zip.GetInputStream(zip.GetEntry("Thread.inf"))).ReadToEnd();
+            Assert.Contains("<Thread Type='Application'>", thread);
+            Assert.Contains("<Application ID= 'App_Payroll' Version='2.0.1' Name='Payroll'>", thread);
+            string meta = Path.Combine(dir, "AppInfo.meta"), xml = Path.Combine(dir, "AppInfo.xml");
+            using (var file = File.Create(meta)) zip.GetInputStream(zip.GetEntry("AppInfo.meta")).CopyTo(file);
+            zip.Close();
+            ValueConverter.DecryptFile(meta, xml, AppManager.Salt, AppManager.Pwd);
+            var ds = new DataSet();
+            ds.ReadXml(xml, XmlReadMode.ReadSchema);
+            Assert.Equal(17, ds.Tables.Count);
+            Assert.Equal("tbl_meta_application", ds.Tables[0].TableName);
+            Assert.Equal("tbl_core_resources", ds.Tables[16].TableName);
+            Assert.Equal("module_pid", ds.Tables["tbl_meta_modules"].Rows[0]["tblprops_pid"]);
+            Assert.Equal("Entity_Slip", ((DataRow)Assert.Single(ds.Tables["tbl_meta_entities"].Rows))["entity_pid"]);
+        }
+
+        [Fact]
+        public void DeployListsModulesAndNeedsTheApplication()
+        {
+            AddApplication("App_Hr", "HR");
+            Assert.True(Db().Execute("insert into tbl_meta_modules values ('Module_Leave', 'App_Hr', 'Leave', '', 1, 1); insert into tbl_meta_modules values ('Module_Staff', 'App_Hr', 'Staff', '', 1, 0)"));
+            string prj = ProjectFile("Hr", "Modules", "<Application Name='Hr' Code='HR' ID='App_Hr'><Modules/></Application>",
+                "<Module Name='Leave' ID='Module_Leave' Version='1.1.0' /><Module Name='Staff' ID='Module_Staff' Version='1.0.0' /><Module Name='Gone' ID='Module_Gone' Version='1.0.0' />");
+            string ghost = ProjectFile("Ghost", "Application", "<Application Name='Ghost' Code='GH' ID='App_Ghost' Version='1.0.0'><Modules/></Application>", "");
+            string thr = Path.Combine(dir, "Leave.thr");
+            var ui = new Ui()
+                .File(prj)
+                .On<DeployProjects>(d =>
+                {
+                    var list = Ui.Find<RadDropDownList>(d, "ddlProjects");
+                    Assert.Equal(new object[] { "Module_Leave" }, list.Items.Cast<RadListDataItem>().Select(i => i.Value));
+                    Click(d, "btnCreate");
+                })
+                .File(thr)
+                .Message();
+            ui.Run(() => Menu("Project", "Deploy Project"));
+            var zip = new ZipFile(thr) { Password = "1234" };
+            string thread = new StreamReader(zip.GetInputStream(zip.GetEntry("Thread.inf"))).ReadToEnd();
+            zip.Close();
+            Assert.Contains("<Module ID='Module_Leave' Version='1.1.0' Name='Leave'>", thread);
+
+            ui = new Ui().File(ghost).Message().On<DeployProjects>(d => d.Close());
+            ui.Run(() => Menu("Project", "Deploy Project"));
+            Assert.Equal("Application not found.", ui.Messages[0]);
+        }
     }
 }
