@@ -41,7 +41,7 @@ namespace ERP_Serialize
 
             if (filePath != "")
             {
-                txtProjectName.Text = filePath.Substring(filePath.LastIndexOf("\\") + 1).Replace(".prj", "");
+                txtProjectName.Text = Path.GetFileName(filePath).Replace(".prj", "");
                 txtProjectName.Enabled = false ;
 
                 XmlDocument _Doc = new XmlDocument();

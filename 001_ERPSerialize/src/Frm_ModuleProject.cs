@@ -57,7 +57,7 @@ namespace ERP_Serialize
                 // The project name is the file name without its folder and ".prj". For example,
                 // "C:\work\Sales.prj" gives "Sales". The name is locked because the file path is
                 // fixed.
-                txtProjectName.Text = filePath.Substring(filePath.LastIndexOf("\\") + 1).Replace(".prj", "");
+                txtProjectName.Text = Path.GetFileName(filePath).Replace(".prj", "");
                 txtProjectName.Enabled = false;
                 // The deploy and database links are shown only for a project that already has a
                 // file, since the deploy form is given filePath.

@@ -249,7 +249,7 @@ namespace BackEnd.Tests.ERP
                 .File(prj)
                 .On<Frm_ApplicationProject>(f =>
                 {
-                    Assert.Equal(new[] { "Ledger", "LED", "1.0.0", "Old" }, new[] { "txtAppName", "txtAppCode", "txtVersion", "txtDescription" }.Select(n => Ui.Find<Control>(f, n).Text));
+                    Assert.Equal(new[] { "Ledger", "Ledger", "LED", "1.0.0", "Old" }, new[] { "txtProjectName", "txtAppName", "txtAppCode", "txtVersion", "txtDescription" }.Select(n => Ui.Find<Control>(f, n).Text));
                     Assert.False(Ui.Find<Control>(f, "txtAppCode").Enabled);
                     ClickLink(f, "lbDeploy");
                 })
@@ -268,6 +268,7 @@ namespace BackEnd.Tests.ERP
             doc.Load(prj);
             Assert.Equal("Accounts", doc.SelectSingleNode("//Application/@Description").Value);
             Assert.Equal("General Ledger", doc.SelectSingleNode("//Application/@Name").Value);
+            Assert.Equal("Ledger", doc.SelectSingleNode("Project/@Name").Value);
 
             string modules = ProjectFile("Ledger Modules", "Modules", "<Application Name='Ledger' Code='LED' ID='App_Ledger'><Modules/></Application>",
                 "<Module Name='Journals' ID='Module_Journals' Version='1.0.0' Description='Entries' />");
