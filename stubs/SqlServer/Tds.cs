@@ -155,11 +155,7 @@ sealed class TdsType
             if (Type is BigVarBinary or BigBinary or Image) return bytes;
             return (IsUnicode ? Encoding.Unicode : Encoding.Latin1).GetString(bytes);
         }
-        int length = isFixed ? MaxLength : Type switch
-        {
-            DateN => r.ReadByte(),
-            _ => r.ReadByte(),
-        };
+        int length = isFixed ? MaxLength : r.ReadByte();
         if (length == 0) return null;
         switch (Type)
         {
