@@ -5,6 +5,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Telerik.WinControls
@@ -236,6 +237,20 @@ namespace Telerik.WinControls.UI
             object value = bound != null && column.DataPropertyName != "" ? bound[column.DataPropertyName] : this[e.ColumnIndex, e.RowIndex].Value;
             CellValueChanged(this, new GridViewCellEventArgs(new GridViewDataColumn(column), value));
         }
+        /// <summary>
+        /// Mono's grid adds a blank row to its table each time the current cell leaves the new
+        /// row. When the grid loses focus, rows with every cell empty are taken out, as no user
+        /// made them.
+        /// </summary>
+        protected override void OnLeave(EventArgs e)
+        {
+            base.OnLeave(e);
+            EndEdit();
+            System.Data.DataTable table = DataSource as System.Data.DataTable;
+            if (table == null) return;
+            foreach (System.Data.DataRow row in table.Select().Where(r => r.ItemArray.All(v => v == DBNull.Value)).ToList()) table.Rows.Remove(row);
+        }
+
         public void BeginInit() { }
         public void EndInit() { }
     }
