@@ -49,6 +49,8 @@ namespace Microsoft.JScript
     internal class ScriptClass
     {
         public string Name;
+        /// <summary>The name without its package: the constructor's name.</summary>
+        public string ShortName => Name.Substring(Name.LastIndexOf('.') + 1);
         public List<KeyValuePair<string, string>> Fields = new List<KeyValuePair<string, string>>();
         public List<ScriptFunction> Functions = new List<ScriptFunction>();
     }
@@ -84,10 +86,7 @@ namespace Microsoft.JScript
                 string parameters = string.Join(", ", fn.Parameters.ConvertAll(p => p.Key));
                 engine.Execute("__this['" + fn.Name + "'] = function(" + parameters + ") { with (this) {\n" + fn.Body + "\n} };");
             }
-            if (cls.Functions.Exists(f => f.Name == cls.Name.Substring(cls.Name.LastIndexOf('.') + 1)))
-            {
-                Invoke(cls.Name.Substring(cls.Name.LastIndexOf('.') + 1), args);
-            }
+            if (cls.Functions.Exists(f => f.Name == cls.ShortName)) Invoke(cls.ShortName, args);
         }
 
         protected object Invoke(string name, object[] args)
@@ -248,8 +247,7 @@ namespace Microsoft.JScript
             {
                 lock (JScriptClass.Classes) JScriptClass.Classes[an.Name + ":" + cls.Name] = cls;
                 TypeBuilder tb = mb.DefineType(cls.Name, TypeAttributes.Public | TypeAttributes.Class, typeof(JScriptClass));
-                string shortName = cls.Name.Substring(cls.Name.LastIndexOf('.') + 1);
-                ScriptFunction ctor = cls.Functions.Find(f => f.Name == shortName) ?? new ScriptFunction { Name = shortName };
+                ScriptFunction ctor = cls.Functions.Find(f => f.Name == cls.ShortName) ?? new ScriptFunction { Name = cls.ShortName };
                 ILGenerator il = tb.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, ctor.Parameters.ConvertAll(p => p.Value).ToArray()).GetILGenerator();
                 il.Emit(OpCodes.Ldarg_0);
                 il.Emit(OpCodes.Ldstr, an.Name + ":" + cls.Name);

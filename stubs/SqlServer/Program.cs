@@ -66,7 +66,6 @@ static class Program
                     Engine.CreateCatalog(create);
                     new Engine(create).Run(File.ReadAllText(script), new(StringComparer.OrdinalIgnoreCase), null, false);
                 }
-                SqliteConnection.ClearAllPools();
             }
         }
         return Connect(file);
@@ -221,7 +220,6 @@ sealed class Session(TcpClient client)
             var type = TdsType.Read(r, out bool isFixed);
             args.Add((name == "" ? null : name, new Variable(type.ReadValue(r, isFixed), type), output));
         }
-        int status = 0;
         proc = proc.Split('.').Last().Trim('[', ']');
         if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
         {
@@ -231,8 +229,7 @@ sealed class Session(TcpClient client)
         }
         else
         {
-            status = engine.CallProcedure(proc, args.Select(a => (a.Name, a.Value)).ToList());
-            reply.ReturnStatus(status);
+            reply.ReturnStatus(engine.CallProcedure(proc, args.Select(a => (a.Name, a.Value)).ToList()));
         }
         for (int i = 0; i < args.Count; i++)
         {
