@@ -24,6 +24,9 @@ namespace ERP_Serialize
         string[] ModuleIDs = null;
         string filePath = "";
         bool isValidVersion = true;
+        // A version must be three dot-separated numeric parts, such as 1.0.2. Text like 1.0 or
+        // 1.0.a is rejected.
+        Regex versionRegex = new Regex(@"^[0-9]+\.[0-9]+\.[0-9]+$");
 
         #endregion
 
@@ -237,7 +240,10 @@ namespace ERP_Serialize
             string password = "";
             bool trusted = false;
 
-            // Save is refused while the flag is false. Only a failed version check sets it.
+            // Save is refused while any module in the grid has a version that fails the check.
+            isValidVersion = true;
+            foreach (DataRow module in ((DataTable)gvModuleList.DataSource).Rows)
+                isValidVersion &= versionRegex.IsMatch(module["Module Version"].C2Str());
             if (!isValidVersion)
             {
                 MessageBox.Show("Not a valid version text in any of the module.", "Error Message", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -291,12 +297,12 @@ namespace ERP_Serialize
                         else
                         {
                             // For a module that already has an ID, a missing row is inserted
-                            // without a description. An existing row gets its name (spaces
-                            // removed) and its description updated.
+                            // without a description. An existing row gets its name and its
+                            // description updated.
                             query += " set @modCnt = (select count(*) from tbl_meta_modules where module_pid = '" + SqlText(dtModules.Rows[i]["ID"].C2Str()) + "')   ";
                             query += @" if @modCnt = 0 begin insert into tbl_meta_modules(module_pid,application_fid,modulename, systemdefined, isolated ) values('" + SqlText(dtModules.Rows[i]["ID"].C2Str()) + @"',
                                 '" + SqlText(item.Value.C2Str().Replace(" ", "")) + "', '" + SqlText(dtModules.Rows[i]["Module Name"].C2Str()) + @"', 1, 1)  end 
-                                else update tbl_meta_modules set modulename ='" + SqlText(dtModules.Rows[i]["Module Name"].C2Str().Replace(" ", "")) + "',  ModuleDescription ='" + SqlText(dtModules.Rows[i]["Description"].C2Str()) + @"'  where module_pid = '" + SqlText(dtModules.Rows[i]["ID"].C2Str()) + "'  ";
+                                else update tbl_meta_modules set modulename ='" + SqlText(dtModules.Rows[i]["Module Name"].C2Str()) + "',  ModuleDescription ='" + SqlText(dtModules.Rows[i]["Description"].C2Str()) + @"'  where module_pid = '" + SqlText(dtModules.Rows[i]["ID"].C2Str()) + "'  ";
 
                         }
                     }
@@ -429,13 +435,8 @@ namespace ERP_Serialize
 
             if (e.Column.FieldName.C2Str().ToLower() == "module version")
             {
-                // A version must be three dot-separated numeric parts, such as 1.0.2. Text like
-                // 1.0 or 1.0.a is rejected.
-                Regex regex = new Regex(@"^[0-9]+\.[0-9]+\.[0-9]+$");
-
-                if (!regex.IsMatch(e.Value.C2Str()))
+                if (!versionRegex.IsMatch(e.Value.C2Str()))
                 {
-                    isValidVersion = false;
                     MessageBox.Show("Please enter valid version text.", "Version", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
 

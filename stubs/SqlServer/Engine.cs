@@ -195,7 +195,8 @@ sealed class Engine
                 break;
             }
             case IfStatement i:
-                if (Sql.ToBool(Scalar("CASE WHEN " + Translate(i.Predicate, tokens, vars, out var ifBinds) + " THEN 1 ELSE 0 END", ifBinds)))
+                // The predicate starts after IF: ScriptDom leaves the EXISTS keyword out of an EXISTS predicate.
+                if (Sql.ToBool(Scalar("CASE WHEN " + Translate(i.FirstTokenIndex + 1, i.Predicate.LastTokenIndex, tokens, vars, out var ifBinds) + " THEN 1 ELSE 0 END", ifBinds)))
                     Execute(i.ThenStatement, tokens, vars);
                 else if (i.ElseStatement != null)
                     Execute(i.ElseStatement, tokens, vars);
@@ -230,7 +231,7 @@ sealed class Engine
                 break;
             default:
             {
-                string sql = Translate(s, tokens, vars, out var binds);
+                string sql = Translate(s.FirstTokenIndex, s.LastTokenIndex, tokens, vars, out var binds);
                 ushort command = s switch { SelectStatement => 0xC1, InsertStatement => 0xC3, DeleteStatement => 0xC4, UpdateStatement => 0xC5, _ => 0 };
                 if (fmtOnly && command != 0xC1) break;
                 long count = Run(sql, binds, command);
@@ -349,7 +350,7 @@ sealed class Engine
                 if (k is NullableConstraintDefinition n && !n.Nullable) def += " NOT NULL";
                 if (k is UniqueConstraintDefinition u) def += u.IsPrimaryKey ? " PRIMARY KEY" : " UNIQUE";
             }
-            if (c.DefaultConstraint != null) def += " DEFAULT (" + Translate(c.DefaultConstraint.Expression, tokens, [], out _) + ")";
+            if (c.DefaultConstraint != null) def += " DEFAULT (" + Translate(c.DefaultConstraint.Expression.FirstTokenIndex, c.DefaultConstraint.Expression.LastTokenIndex, tokens, [], out _) + ")";
             parts.Add(def);
         }
         foreach (var k in table.Definition.TableConstraints.OfType<UniqueConstraintDefinition>())
@@ -373,12 +374,12 @@ sealed class Engine
         ["isnull"] = "ifnull", ["len"] = "length", ["scope_identity"] = "last_insert_rowid",
     };
 
-    /// <summary>The fragment in SQLite's dialect, its variables turned into bound parameters.</summary>
-    private string Translate(TSqlFragment f, IList<TSqlParserToken> tokens, Dictionary<string, Variable> vars, out List<(string, object)> binds)
+    /// <summary>The tokens first to last in SQLite's dialect, their variables turned into bound parameters.</summary>
+    private string Translate(int first, int last, IList<TSqlParserToken> tokens, Dictionary<string, Variable> vars, out List<(string, object)> binds)
     {
         var sb = new StringBuilder();
         binds = [];
-        for (int i = f.FirstTokenIndex; i <= f.LastTokenIndex; i++)
+        for (int i = first; i <= last; i++)
         {
             var t = tokens[i];
             switch (t.TokenType)
@@ -413,7 +414,7 @@ sealed class Engine
                 case TSqlTokenType.QuotedIdentifier:
                 {
                     string name = t.Text.Trim('[', ']');
-                    if (name.Equals("dbo", StringComparison.OrdinalIgnoreCase) && i < f.LastTokenIndex && tokens[i + 1].TokenType == TSqlTokenType.Dot)
+                    if (name.Equals("dbo", StringComparison.OrdinalIgnoreCase) && i < last && tokens[i + 1].TokenType == TSqlTokenType.Dot)
                     {
                         i++;
                         break;
@@ -431,7 +432,7 @@ sealed class Engine
 
     private object Evaluate(ScalarExpression e, IList<TSqlParserToken> tokens, Dictionary<string, Variable> vars, TdsType type)
     {
-        object v = Scalar(Translate(e, tokens, vars, out var binds), binds);
+        object v = Scalar(Translate(e.FirstTokenIndex, e.LastTokenIndex, tokens, vars, out var binds), binds);
         return type == null ? v : Sql.FromSqlite(v, type);
     }
 

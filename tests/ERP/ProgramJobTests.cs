@@ -218,10 +218,13 @@ namespace BackEnd.Tests.ERP
         [Fact]
         public void ModuleVersionsAreChecked()
         {
+            AddApplication("App_Versions", "VER");
+            string prj = Path.Combine(dir, "Bad.prj");
             var ui = new Ui()
                 .On(Connect())
                 .On<Frm_ModuleProject>(f =>
                 {
+                    Ui.Find<RadDropDownList>(f, "ddlApps").SelectedValue = "App_Versions";
                     Set(f, "txtProjectName", "Bad");
                     TypeModule(Ui.Find<RadGridView>(f, "gvModuleList"), "Bad Module", "1.0", "");
                 }).Message()
@@ -233,11 +236,19 @@ namespace BackEnd.Tests.ERP
                     Assert.False(grid.BeginEdit(true));
                     grid.CurrentCell = grid.Rows[0].Cells[1];
                     Assert.True(grid.BeginEdit(true));
-                    f.Close();
-                });
+                    grid.EndEdit();
+                    Assert.Equal(0, Db().GetValue("select count(*) from tbl_meta_modules where module_pid = 'Module_BadModule'", null));
+                    grid.Rows[0].Cells[2].Value = "1.0.1";
+                    TypeModule(grid, "Good Module", "1.2.0", "");
+                    Ui.Find<Button>(f, "btnSave").Focus();
+                    Click(f, "btnSave");
+                }).File(prj);
             ui.Run(() => Menu("Project", "New Project", "Module Project"));
             Assert.Equal(new[] { "Please enter valid version text.", "Not a valid version text in any of the module." }, ui.Messages);
-            Assert.Equal(0, Db().GetValue("select count(*) from tbl_meta_modules where module_pid = 'Module_BadModule'", null));
+            Assert.Equal(2, Db().GetValue("select count(*) from tbl_meta_modules where application_fid = 'App_Versions'", null));
+            var doc = new XmlDocument();
+            doc.Load(prj);
+            Assert.Equal(new[] { "1.0.1", "1.2.0" }, doc.SelectNodes("//Module/@Version").Cast<XmlNode>().Select(v => v.Value));
         }
     
         [Fact]
@@ -270,18 +281,20 @@ namespace BackEnd.Tests.ERP
             Assert.Equal("General Ledger", doc.SelectSingleNode("//Application/@Name").Value);
             Assert.Equal("Ledger", doc.SelectSingleNode("Project/@Name").Value);
 
+            Assert.True(Db().Execute("insert into tbl_meta_modules values ('Module_JournalEntries', 'App_Ledger', 'Journals', '', 1, 1)"));
             string modules = ProjectFile("Ledger Modules", "Modules", "<Application Name='Ledger' Code='LED' ID='App_Ledger'><Modules/></Application>",
-                "<Module Name='Journals' ID='Module_Journals' Version='1.0.0' Description='Entries' />");
+                "<Module Name='Journal Entries' ID='Module_JournalEntries' Version='1.0.0' Description='Entries' />");
             string broken = ProjectFile("Broken", "Application", "<Application Name='Ledger' Code='LED' ID='App_Ledger'><Modules/></Application>", "", "wrong");
             ui = new Ui()
                 .File(modules)
                 .On<Frm_ModuleProject>(f =>
                 {
                     Assert.Equal("App_Ledger", Ui.Find<RadDropDownList>(f, "ddlApps").SelectedValue);
-                    Assert.Equal(new object[] { "Module_Journals", "Journals", "1.0.0", "Entries" }, ((DataTable)Ui.Find<RadGridView>(f, "gvModuleList").DataSource).Rows[0].ItemArray);
-                    f.Close();
+                    Assert.Equal(new object[] { "Module_JournalEntries", "Journal Entries", "1.0.0", "Entries" }, ((DataTable)Ui.Find<RadGridView>(f, "gvModuleList").DataSource).Rows[0].ItemArray);
+                    Click(f, "btnSave");
                 });
             ui.Run(() => Menu("Project", "Load Existing Project"));
+            Assert.Equal(new object[] { "Journal Entries", "Entries" }, Db().GetDataTable("select modulename, ModuleDescription from tbl_meta_modules where module_pid = 'Module_JournalEntries'", null).Rows[0].ItemArray);
             ui = new Ui().File(broken).Message();
             ui.Run(() => Menu("Project", "Load Existing Project"));
             Assert.StartsWith("Login failed for user 'sa'.", ui.Messages[0]);

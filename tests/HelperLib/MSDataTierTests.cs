@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using BackEnd.Tests.SqlServer;
 using HelperLib.DAL;
 using HelperLib.Data;
@@ -205,6 +206,10 @@ namespace BackEnd.Tests.HelperLib
 
             Assert.Equal("insert into g(id,name,born) values(1,'ann','2020-01-02')", db.GenerateInsertUpdateSql("insert", "select id, name, born from g where id = 1", "g", "id", false, null).Trim());
             Assert.Equal("update g set name='bob',born=null where id = 2", db.GenerateInsertUpdateSql("UPDATE", "select id, name, born from g where id = 2", "g", "id", false, null).Trim());
+            string replace = db.GenerateInsertUpdateSql("REPLACE", "select id, name, born from g", "g", "id", false, null);
+            Assert.True(db.Execute("update g set name = 'changed' where id = 1; delete from g where id = 2"));
+            Assert.True(db.Execute(replace), db.ErrorMessage);
+            Assert.Equal(new object[] { "ann", "bob" }, db.GetDataTable("select name from g order by id", null).Rows.Cast<DataRow>().Select(r => r["name"]));
         }
     }
 }

@@ -162,6 +162,9 @@ namespace BackEnd.Tests.Web
 
             form.Set("code", "ab", "age", "x", "score", "11", "born", "31/02/2020", "to", "1", "from", "2", "zip", "123", "kind", "0", "same", "3");
             Assert.True(form.Validations.ValidationFailed());
+            var blocks = new StringWriter();
+            typeof(ClientScriptManager).GetMethod("WriteClientScriptBlocks", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form.Page.ClientScript, new object[] { new HtmlTextWriter(blocks) });
+            Assert.Matches("alert\\(\"Name is required\\.\\\\r\\\\n[^\r\n]*\"\\);", blocks.ToString());
             Assert.Equal(new[]
             {
                 "Name is required.", "Code must be at least 3 characters or leave it empty", "Age must be a number",

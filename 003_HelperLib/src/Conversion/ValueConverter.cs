@@ -1175,6 +1175,7 @@ namespace HelperLib.Conversion
         {
             return str.Replace("\\", "\\\\")
                       .Replace("\n", "\\n")
+                      .Replace("\r", "\\r")
                       .Replace("'", "\\'")
                       .Replace("\"", "\\\"");
         }

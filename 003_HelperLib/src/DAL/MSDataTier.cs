@@ -1783,7 +1783,7 @@ namespace HelperLib.DAL
                         cols += dc.ColumnName + ",";
                         vals += lit + ",";
                     }
-                    else if (mode == "UPDATE" || mode == "REPLACE")
+                    if (mode == "UPDATE" || mode == "REPLACE")
                     {
                         if(dc.ColumnName.ToUpper() == pidCol.ToUpper()) continue;
                         updSql += dc.ColumnName + "=" + lit + ",";
@@ -1793,13 +1793,13 @@ namespace HelperLib.DAL
                 vals = vals.Trim(',', ' ');
                 updSql = updSql.Trim(',', ' ');
 
-                if (mode == "UPDATE")
-                {
-                    sb.AppendLine("update " + tableName + " set " + updSql + " where " + pidCol + " = " + outRow[pidCol].C2Str());
-                }
                 if (mode == "REPLACE")
                 {
                     sb.AppendLine("if exists(select * from " + tableName + " where " + pidCol + " = " + outRow[pidCol].C2Str() + ")");
+                }
+                if (mode == "UPDATE" || mode == "REPLACE")
+                {
+                    sb.AppendLine("update " + tableName + " set " + updSql + " where " + pidCol + " = " + outRow[pidCol].C2Str());
                 }
                 if (mode == "INSERT")
                 {
