@@ -1,13 +1,12 @@
 // Stand-in for Microsoft.JScript, which is part of .NET Framework but absent from Mono. Its
 // compiler takes JScript .NET source made of an optional package and classes (fields,
-// constructor, methods, ": Type" annotations), builds a .NET type for each class with the same
+// constructor, methods, ": String" annotations), builds a .NET type for each class with the same
 // constructor and methods, and runs the method bodies in the Jint JavaScript interpreter inside
 // "with (this)", so that fields resolve as in JScript .NET. Dates come back as DateObject.
 using System;
 using System.CodeDom;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Text.RegularExpressions;
@@ -18,8 +17,6 @@ namespace Microsoft.JScript
 {
     public class JScriptCodeProvider : CodeDomProvider
     {
-        public override string FileExtension { get { return "js"; } }
-
         [Obsolete]
         public override ICodeCompiler CreateCompiler() { return new JScriptCompiler(); }
 
@@ -36,12 +33,10 @@ namespace Microsoft.JScript
 
     public static class Convert
     {
-        /// <summary>Converts a script value to the given .NET type.</summary>
+        /// <summary>The DateTime of a script date; Js.Eval converts nothing else.</summary>
         public static object CoerceT(object value, Type t, bool explicitOK)
         {
-            DateObject date = value as DateObject;
-            if (date != null && t == typeof(DateTime)) return date.Value;
-            return System.Convert.ChangeType(value, t);
+            return ((DateObject)value).Value;
         }
     }
 
@@ -50,7 +45,7 @@ namespace Microsoft.JScript
     {
         public string Name;
         /// <summary>The name without its package: the constructor's name.</summary>
-        public string ShortName => Name.Substring(Name.LastIndexOf('.') + 1);
+        public string ShortName { get { return Name.Substring(Name.LastIndexOf('.') + 1); } }
         public List<KeyValuePair<string, string>> Fields = new List<KeyValuePair<string, string>>();
         public List<ScriptFunction> Functions = new List<ScriptFunction>();
     }
@@ -105,14 +100,7 @@ namespace Microsoft.JScript
         public CompilerResults CompileAssemblyFromSource(CompilerParameters options, string source)
         {
             CompilerResults results = new CompilerResults(options.TempFiles);
-            try
-            {
-                results.CompiledAssembly = Build(Parse(source));
-            }
-            catch (FormatException ex)
-            {
-                results.Errors.Add(new CompilerError(string.Empty, 0, 0, "JS1002", ex.Message));
-            }
+            results.CompiledAssembly = Build(Parse(source));
             return results;
         }
 
@@ -189,7 +177,7 @@ namespace Microsoft.JScript
                     foreach (string p in body.Substring(open + 1, close - open - 1).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         string[] parts = p.Split(':');
-                        fn.Parameters.Add(new KeyValuePair<string, Type>(parts[0].Trim(), parts.Length > 1 ? TypeOf(parts[1].Trim()) : typeof(object)));
+                        fn.Parameters.Add(new KeyValuePair<string, Type>(parts[0].Trim(), parts.Length > 1 && parts[1].Trim() == "String" ? typeof(string) : typeof(object)));
                     }
                     int start = body.IndexOf('{', close) + 1;
                     int end = MatchingBrace(body, start - 1);
@@ -201,18 +189,6 @@ namespace Microsoft.JScript
                 {
                     throw new FormatException("Nested " + m.Groups[1].Value + " in class " + cls.Name + ".");
                 }
-            }
-        }
-
-        private static Type TypeOf(string annotation)
-        {
-            switch (annotation)
-            {
-                case "String": return typeof(string);
-                case "Number": case "double": return typeof(double);
-                case "int": return typeof(int);
-                case "Boolean": case "boolean": return typeof(bool);
-                default: return typeof(object);
             }
         }
 
@@ -279,13 +255,12 @@ namespace Microsoft.JScript
                 il.Emit(OpCodes.Dup);
                 il.Emit(OpCodes.Ldc_I4, i);
                 il.Emit(OpCodes.Ldarg, i + 1);
-                if (parameters[i].Value.IsValueType) il.Emit(OpCodes.Box, parameters[i].Value);
                 il.Emit(OpCodes.Stelem_Ref);
             }
         }
 
         public CompilerResults CompileAssemblyFromDom(CompilerParameters options, CodeCompileUnit compilationUnit) { throw new NotSupportedException(); }
-        public CompilerResults CompileAssemblyFromFile(CompilerParameters options, string fileName) { return CompileAssemblyFromSource(options, File.ReadAllText(fileName)); }
+        public CompilerResults CompileAssemblyFromFile(CompilerParameters options, string fileName) { throw new NotSupportedException(); }
         public CompilerResults CompileAssemblyFromDomBatch(CompilerParameters options, CodeCompileUnit[] compilationUnits) { throw new NotSupportedException(); }
         public CompilerResults CompileAssemblyFromFileBatch(CompilerParameters options, string[] fileNames) { throw new NotSupportedException(); }
         public CompilerResults CompileAssemblyFromSourceBatch(CompilerParameters options, string[] sources) { throw new NotSupportedException(); }

@@ -4,7 +4,7 @@
 // Each database is one SQLite file in the data folder; NAME=script.sql creates database NAME from
 // a T-SQL script when its file does not exist yet.
 //
-// Usage: SqlServer <port> <data folder> <user> <password> [NAME=script.sql ...]
+// Arguments: <port> <data folder> <user> <password> [NAME=script.sql ...]
 // Port 0 takes a free port. It prints "Listening on 127.0.0.1:<port>" once it listens.
 using System;
 using System.Collections.Generic;
@@ -17,280 +17,298 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Microsoft.Data.Sqlite;
 
-namespace SqlServerStandIn;
-
-static class Program
+namespace SqlServerStandIn
 {
-    public static string DataFolder, User, Password;
-    public static readonly Dictionary<string, string> Scripts = new(StringComparer.OrdinalIgnoreCase);
-    private static readonly object CreateLock = new();
-
-    static int Main(string[] args)
+    static class Program
     {
-        if (args.Length < 4)
-        {
-            Console.Error.WriteLine("Usage: SqlServer <port> <data folder> <user> <password> [NAME=script.sql ...]");
-            return 2;
-        }
-        DataFolder = Path.GetFullPath(args[1]);
-        User = args[2];
-        Password = args[3];
-        foreach (var pair in args.Skip(4))
-        {
-            int eq = pair.IndexOf('=');
-            Scripts[pair.Substring(0, eq)] = Path.GetFullPath(pair.Substring(eq + 1));
-        }
-        Directory.CreateDirectory(DataFolder);
-        var listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
-        listener.Start();
-        Console.WriteLine("Listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-        while (true)
-        {
-            var client = listener.AcceptTcpClient();
-            new Thread(() => new Session(client).Run()) { IsBackground = true }.Start();
-        }
-    }
+        public static string DataFolder, User, Password;
+        public static readonly Dictionary<string, string> Scripts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private static readonly object CreateLock = new object();
 
-    /// <summary>Opens a database, creating it from its script the first time. Null if there is no such database.</summary>
-    public static SqliteConnection Open(string name)
-    {
-        if (!Regex.IsMatch(name, @"^\w+$")) return null;
-        string file = Path.Combine(DataFolder, name.ToLowerInvariant() + ".db");
-        lock (CreateLock)
+        static void Main(string[] args)
         {
-            if (!File.Exists(file))
+            DataFolder = Path.GetFullPath(args[1]);
+            User = args[2];
+            Password = args[3];
+            foreach (string pair in args.Skip(4))
             {
-                if (!Scripts.TryGetValue(name, out var script)) return null;
-                using (var create = Connect(file))
-                {
-                    Engine.CreateCatalog(create);
-                    new Engine(create).Run(File.ReadAllText(script), new(StringComparer.OrdinalIgnoreCase), null, false);
-                }
+                int eq = pair.IndexOf('=');
+                Scripts[pair.Substring(0, eq)] = Path.GetFullPath(pair.Substring(eq + 1));
+            }
+            Directory.CreateDirectory(DataFolder);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
+            listener.Start();
+            Console.WriteLine("Listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            while (true)
+            {
+                Session session = new Session(listener.AcceptTcpClient());
+                new Thread(session.Run) { IsBackground = true }.Start();
             }
         }
-        return Connect(file);
-    }
 
-    private static SqliteConnection Connect(string file)
-    {
-        var db = new SqliteConnection("Data Source=" + file + ";Default Timeout=30;Pooling=False");
-        db.Open();
-        return db;
-    }
-}
-
-/// <summary>One client connection.</summary>
-sealed class Session(TcpClient client)
-{
-    private readonly TdsStream tds = new(client.GetStream());
-    private SqliteConnection db;
-    private Engine engine;
-    private long transactionId;
-    private (string Table, List<string> Columns)? bulkTarget;
-    private const byte Reply = 0x04;
-
-    public void Run()
-    {
-        try
+        /// <summary>Opens a database, creating it from its script the first time. Null if there is no such database.</summary>
+        public static SqliteConnection Open(string name)
         {
-            while (tds.Read() is var (type, status, data))
+            string file = Path.Combine(DataFolder, name.ToLowerInvariant() + ".db");
+            lock (CreateLock)
             {
-                if ((status & 0x18) != 0) engine?.Reset();
-                var reply = new TokenWriter();
-                try
+                if (!File.Exists(file))
                 {
-                    switch (type)
+                    string script;
+                    if (!Scripts.TryGetValue(name, out script)) return null;
+                    using (SqliteConnection create = Connect(file))
                     {
-                        case 0x12: tds.Write(Reply, PreLogin()); continue;
-                        case 0x10: if (!Login(data, reply)) { tds.Write(Reply, reply.ToArray()); return; } break;
-                        case 0x01: Batch(data, reply); break;
-                        case 0x03: Rpc(data, reply); break;
-                        case 0x0E: Transaction(data, reply); break;
-                        case 0x07: BulkLoad(data, reply); break;
-                        case 0x06: reply.Done(TokenWriter.DoneToken, TokenWriter.DoneAttention, 0, 0); break;
-                        default: return;
+                        Engine.CreateCatalog(create);
+                        new Engine(create).Run(File.ReadAllText(script), new Dictionary<string, Variable>(StringComparer.OrdinalIgnoreCase), null, false);
                     }
                 }
-                catch (Exception ex)
+            }
+            return Connect(file);
+        }
+
+        private static SqliteConnection Connect(string file)
+        {
+            SqliteConnection db = new SqliteConnection("Data Source=" + file + ";Default Timeout=30;Pooling=False");
+            db.Open();
+            return db;
+        }
+    }
+
+    /// <summary>One client connection.</summary>
+    sealed class Session
+    {
+        private readonly TcpClient client;
+        private readonly TdsStream tds;
+        private SqliteConnection db;
+        private Engine engine;
+        private long transactionId;
+        /// <summary>The table that "insert bulk" named, for the bulk load that follows it.</summary>
+        private string bulkTable;
+        private const byte Reply = 0x04;
+
+        public Session(TcpClient client)
+        {
+            this.client = client;
+            tds = new TdsStream(client.GetStream());
+        }
+
+        public void Run()
+        {
+            try
+            {
+                TdsMessage message;
+                while ((message = tds.Read()) != null)
                 {
-                    var error = ex as SqlError ?? new SqlError(50000, ex.Message);
-                    reply.Error(error.Number, 1, error.Severity, error.Message);
-                    reply.Done(type == 0x03 ? TokenWriter.DoneProc : TokenWriter.DoneToken, TokenWriter.DoneError, 0, 0);
+                    if ((message.Status & 0x18) != 0 && engine != null) engine.Reset();
+                    TokenWriter reply = new TokenWriter();
+                    try
+                    {
+                        switch (message.Type)
+                        {
+                            case 0x12:
+                                tds.Write(Reply, PreLogin());
+                                continue;
+                            case 0x10:
+                                if (!Login(message.Data, reply))
+                                {
+                                    tds.Write(Reply, reply.ToArray());
+                                    return;
+                                }
+                                break;
+                            case 0x01:
+                                Batch(message.Data, reply);
+                                break;
+                            case 0x03:
+                                Rpc(message.Data, reply);
+                                break;
+                            case 0x0E:
+                                Transaction(message.Data, reply);
+                                break;
+                            case 0x07:
+                                BulkLoad(message.Data, reply);
+                                break;
+                            case 0x06:
+                                reply.Done(TokenWriter.DoneToken, TokenWriter.DoneAttention, 0, 0);
+                                break;
+                            default:
+                                return;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        SqlError error = ex as SqlError ?? new SqlError(50000, ex.Message);
+                        reply.Error(error.Number, 1, error.Severity, error.Message);
+                        reply.Done(message.Type == 0x03 ? TokenWriter.DoneProc : TokenWriter.DoneToken, TokenWriter.DoneError, 0, 0);
+                    }
+                    tds.Write(Reply, reply.ToArray());
                 }
-                tds.Write(Reply, reply.ToArray());
+            }
+            catch (IOException)
+            {
+            }
+            finally
+            {
+                if (db != null) db.Dispose();
+                client.Close();
             }
         }
-        catch (IOException) { }
-        finally
-        {
-            db?.Dispose();
-            client.Close();
-        }
-    }
 
-    /// <summary>Answers that encryption is not supported, so nothing after it is encrypted.</summary>
-    private static byte[] PreLogin()
-    {
-        byte[][] options = [[11, 0, 0x08, 0x34, 0, 0], [2], [0], [0]];
-        byte[] ids = [0, 1, 2, 4];
-        var ms = new MemoryStream();
-        int offset = options.Length * 5 + 1;
-        for (int i = 0; i < options.Length; i++)
+        /// <summary>Answers that encryption is not supported, so nothing after it is encrypted.</summary>
+        private static byte[] PreLogin()
         {
-            ms.Write([ids[i], (byte)(offset >> 8), (byte)offset, 0, (byte)options[i].Length]);
-            offset += options[i].Length;
+            byte[][] options = { new byte[] { 11, 0, 0x08, 0x34, 0, 0 }, new byte[] { 2 }, new byte[] { 0 }, new byte[] { 0 } };
+            byte[] ids = { 0, 1, 2, 4 };
+            MemoryStream ms = new MemoryStream();
+            int offset = options.Length * 5 + 1;
+            for (int i = 0; i < options.Length; i++)
+            {
+                ms.Write(new byte[] { ids[i], (byte)(offset >> 8), (byte)offset, 0, (byte)options[i].Length }, 0, 5);
+                offset += options[i].Length;
+            }
+            ms.WriteByte(0xFF);
+            foreach (byte[] o in options) ms.Write(o, 0, o.Length);
+            return ms.ToArray();
         }
-        ms.WriteByte(0xFF);
-        foreach (var o in options) ms.Write(o);
-        return ms.ToArray();
-    }
 
-    private static string LoginString(byte[] data, int at)
-    {
-        int offset = BitConverter.ToUInt16(data, at), length = BitConverter.ToUInt16(data, at + 2);
-        return Encoding.Unicode.GetString(data, offset, length * 2);
-    }
+        private static string LoginString(byte[] data, int at)
+        {
+            int offset = BitConverter.ToUInt16(data, at), length = BitConverter.ToUInt16(data, at + 2);
+            return Encoding.Unicode.GetString(data, offset, length * 2);
+        }
 
-    private bool Login(byte[] data, TokenWriter reply)
-    {
-        string user = LoginString(data, 40), database = LoginString(data, 68);
-        int pwOffset = BitConverter.ToUInt16(data, 44), pwLength = BitConverter.ToUInt16(data, 46) * 2;
-        var pw = new byte[pwLength];
-        for (int i = 0; i < pwLength; i++)
+        private bool Login(byte[] data, TokenWriter reply)
         {
-            byte b = (byte)(data[pwOffset + i] ^ 0xA5);
-            pw[i] = (byte)((b << 4) | (b >> 4));
+            string user = LoginString(data, 40), database = LoginString(data, 68);
+            int pwOffset = BitConverter.ToUInt16(data, 44), pwLength = BitConverter.ToUInt16(data, 46) * 2;
+            byte[] pw = new byte[pwLength];
+            for (int i = 0; i < pwLength; i++)
+            {
+                byte b = (byte)(data[pwOffset + i] ^ 0xA5);
+                pw[i] = (byte)((b << 4) | (b >> 4));
+            }
+            string password = Encoding.Unicode.GetString(pw);
+            if ((data[25] & 0x80) != 0)
+                return Fail(reply, 18452, 14, "Login failed. The login is from an untrusted domain and cannot be used with Integrated authentication.");
+            if (user != Program.User || password != Program.Password)
+                return Fail(reply, 18456, 14, "Login failed for user '" + user + "'.");
+            db = Program.Open(database);
+            if (db == null)
+                return Fail(reply, 4060, 11, "Cannot open database \"" + database + "\" requested by the login. The login failed.");
+            engine = new Engine(db);
+            reply.EnvChange(1, database, "master");
+            reply.EnvChange(7, TdsType.DefaultCollation, new byte[0]);
+            reply.EnvChange(4, TdsStream.PacketSize.ToString(), BitConverter.ToInt32(data, 8).ToString());
+            reply.LoginAck("Microsoft SQL Server", new byte[] { 11, 0, 0x08, 0x34 });
+            reply.Done(TokenWriter.DoneToken, 0, 0, 0);
+            return true;
         }
-        string password = Encoding.Unicode.GetString(pw);
-        if ((data[25] & 0x80) != 0)
-            return Fail(reply, 18452, 14, "Login failed. The login is from an untrusted domain and cannot be used with Integrated authentication.");
-        if (user != Program.User || password != Program.Password)
-            return Fail(reply, 18456, 14, $"Login failed for user '{user}'.");
-        if (database == "") database = "master";
-        db = Program.Open(database);
-        if (db == null)
-            return Fail(reply, 4060, 11, $"Cannot open database \"{database}\" requested by the login. The login failed.");
-        engine = new Engine(db);
-        reply.EnvChange(1, database, "master");
-        reply.EnvChange(7, TdsType.DefaultCollation, []);
-        reply.EnvChange(4, TdsStream.PacketSize.ToString(), BitConverter.ToInt32(data, 8).ToString());
-        reply.LoginAck("Microsoft SQL Server", [11, 0, 0x08, 0x34]);
-        reply.Done(TokenWriter.DoneToken, 0, 0, 0);
-        return true;
-    }
 
-    private static bool Fail(TokenWriter reply, int number, byte severity, string message)
-    {
-        reply.Error(number, 1, severity, message);
-        reply.Done(TokenWriter.DoneToken, TokenWriter.DoneError, 0, 0);
-        return false;
-    }
+        private static bool Fail(TokenWriter reply, int number, byte severity, string message)
+        {
+            reply.Error(number, 1, severity, message);
+            reply.Done(TokenWriter.DoneToken, TokenWriter.DoneError, 0, 0);
+            return false;
+        }
 
-    private static readonly Regex InsertBulk = new(@"^\s*insert\s+bulk\s+(?<table>\S+)\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex InsertBulk = new Regex(@"^\s*insert\s+bulk\s+(?<table>\S+)\s*\(", RegexOptions.IgnoreCase);
 
-    private void Batch(byte[] data, TokenWriter reply)
-    {
-        int headers = BitConverter.ToInt32(data, 0);
-        string sql = Encoding.Unicode.GetString(data, headers, data.Length - headers);
-        var bulk = InsertBulk.Match(sql);
-        if (bulk.Success)
+        private void Batch(byte[] data, TokenWriter reply)
         {
-            bulkTarget = (bulk.Groups["table"].Value.Split('.').Last().Trim('[', ']'), null);
+            int headers = BitConverter.ToInt32(data, 0);
+            string sql = Encoding.Unicode.GetString(data, headers, data.Length - headers);
+            Match bulk = InsertBulk.Match(sql);
+            if (bulk.Success)
+                bulkTable = bulk.Groups["table"].Value.Split('.').Last().Trim('[', ']');
+            else
+                engine.Run(sql, new Dictionary<string, Variable>(StringComparer.OrdinalIgnoreCase), reply, false);
+            reply.Done(TokenWriter.DoneToken, 0, 0, 0);
         }
-        else
-        {
-            engine.Run(sql, new(StringComparer.OrdinalIgnoreCase), reply, false);
-        }
-        reply.Done(TokenWriter.DoneToken, 0, 0, 0);
-    }
 
-    /// <summary>sp_executesql with its parameters, or a stored procedure by name.</summary>
-    private void Rpc(byte[] data, TokenWriter reply)
-    {
-        var r = new BinaryReader(new MemoryStream(data), Encoding.Unicode);
-        r.BaseStream.Position = r.ReadInt32();
-        int nameLength = r.ReadUInt16();
-        string proc = nameLength == 0xFFFF ? (r.ReadUInt16() == 10 ? "sp_executesql" : "?") : new string(r.ReadChars(nameLength));
-        r.ReadUInt16();
-        var args = new List<(string Name, Variable Value, bool Output)>();
-        while (r.BaseStream.Position < data.Length)
+        /// <summary>sp_executesql with its parameters, or a stored procedure by name.</summary>
+        private void Rpc(byte[] data, TokenWriter reply)
         {
-            string name = new string(r.ReadChars(r.ReadByte()));
-            bool output = (r.ReadByte() & 1) != 0;
-            var type = TdsType.Read(r, out bool isFixed);
-            args.Add((name == "" ? null : name, new Variable(type.ReadValue(r, isFixed), type), output));
+            BinaryReader r = new BinaryReader(new MemoryStream(data), Encoding.Unicode);
+            r.BaseStream.Position = r.ReadInt32();
+            int nameLength = r.ReadUInt16();
+            // A procedure id in place of the name stands for sp_executesql.
+            string proc = "sp_executesql";
+            if (nameLength == 0xFFFF) r.ReadUInt16();
+            else proc = new string(r.ReadChars(nameLength)).Split('.').Last().Trim('[', ']');
+            r.ReadUInt16();
+            List<Argument> args = new List<Argument>();
+            while (r.BaseStream.Position < data.Length)
+            {
+                string name = new string(r.ReadChars(r.ReadByte()));
+                bool output = (r.ReadByte() & 1) != 0;
+                TdsType type = TdsType.Read(r);
+                args.Add(new Argument(name == "" ? null : name, new Variable(type.ReadValue(r), type), output));
+            }
+            if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
+            {
+                Dictionary<string, Variable> vars = new Dictionary<string, Variable>(StringComparer.OrdinalIgnoreCase);
+                foreach (Argument a in args.Skip(2)) vars[a.Name] = a.Value;
+                engine.Run((string)args[0].Value.Value, vars, reply, true);
+            }
+            else
+            {
+                reply.ReturnStatus(engine.CallProcedure(proc, args));
+            }
+            for (int i = 0; i < args.Count; i++)
+            {
+                if (args[i].Output) reply.ReturnValue((ushort)i, args[i].Name, args[i].Value.Type, args[i].Value.Value);
+            }
+            reply.Done(TokenWriter.DoneProc, 0, 0, 0);
         }
-        proc = proc.Split('.').Last().Trim('[', ']');
-        if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-        {
-            var vars = new Dictionary<string, Variable>(StringComparer.OrdinalIgnoreCase);
-            foreach (var a in args.Skip(2)) vars[a.Name] = a.Value;
-            engine.Run((string)args[0].Value.Value, vars, reply, true);
-        }
-        else
-        {
-            reply.ReturnStatus(engine.CallProcedure(proc, args.Select(a => (a.Name, a.Value)).ToList()));
-        }
-        for (int i = 0; i < args.Count; i++)
-        {
-            if (args[i].Output) reply.ReturnValue((ushort)i, args[i].Name, args[i].Value.Type, args[i].Value.Value);
-        }
-        reply.Done(TokenWriter.DoneProc, 0, 0, 0);
-    }
 
-    private void Transaction(byte[] data, TokenWriter reply)
-    {
-        int request = BitConverter.ToUInt16(data, BitConverter.ToInt32(data, 0));
-        switch (request)
+        /// <summary>Begin (5), commit (7) or rollback (8) of a transaction.</summary>
+        private void Transaction(byte[] data, TokenWriter reply)
         {
-            case 5:
+            int request = BitConverter.ToUInt16(data, BitConverter.ToInt32(data, 0));
+            if (request == 5)
+            {
                 engine.Begin();
-                reply.EnvChange(8, BitConverter.GetBytes(++transactionId), []);
-                break;
-            case 7:
-            case 8:
+                reply.EnvChange(8, BitConverter.GetBytes(++transactionId), new byte[0]);
+            }
+            else
+            {
                 engine.End(request == 7);
-                reply.EnvChange((byte)(request == 7 ? 9 : 10), [], BitConverter.GetBytes(transactionId));
-                break;
-            default:
-                throw new SqlError(50000, $"Transaction request {request} is not supported.");
+                reply.EnvChange((byte)(request == 7 ? 9 : 10), new byte[0], BitConverter.GetBytes(transactionId));
+            }
+            reply.Done(TokenWriter.DoneToken, 0, 0, 0);
         }
-        reply.Done(TokenWriter.DoneToken, 0, 0, 0);
-    }
 
-    /// <summary>The rows of a bulk load, after "insert bulk" named their table.</summary>
-    private void BulkLoad(byte[] data, TokenWriter reply)
-    {
-        if (bulkTarget == null) throw new SqlError(4807, "The bulk load has no \"insert bulk\" before it.");
-        var r = new BinaryReader(new MemoryStream(data), Encoding.Unicode);
-        var columns = new List<(string Name, TdsType Type, bool Fixed)>();
-        var rows = new List<object[]>();
-        while (r.BaseStream.Position < data.Length)
+        /// <summary>The rows of a bulk load, after "insert bulk" named their table.</summary>
+        private void BulkLoad(byte[] data, TokenWriter reply)
         {
-            byte token = r.ReadByte();
-            if (token == 0x81)
+            BinaryReader r = new BinaryReader(new MemoryStream(data), Encoding.Unicode);
+            List<string> names = new List<string>();
+            List<TdsType> types = new List<TdsType>();
+            List<object[]> rows = new List<object[]>();
+            while (r.BaseStream.Position < data.Length)
             {
-                int count = r.ReadUInt16();
-                for (int i = 0; i < count; i++)
+                byte token = r.ReadByte();
+                if (token == 0x81)
                 {
-                    r.ReadUInt32(); r.ReadUInt16();
-                    var type = TdsType.Read(r, out bool isFixed);
-                    if (type.Type is TdsType.Text or TdsType.NText or TdsType.Image)
+                    int count = r.ReadUInt16();
+                    for (int i = 0; i < count; i++)
                     {
-                        int parts = r.ReadByte();
-                        for (int p = 0; p < parts; p++) r.ReadChars(r.ReadUInt16());
+                        r.ReadUInt32();
+                        r.ReadUInt16();
+                        types.Add(TdsType.Read(r));
+                        names.Add(new string(r.ReadChars(r.ReadByte())));
                     }
-                    columns.Add((new string(r.ReadChars(r.ReadByte())), type, isFixed));
                 }
+                else if (token == 0xD1)
+                {
+                    object[] row = new object[types.Count];
+                    for (int i = 0; i < row.Length; i++) row[i] = types[i].ReadValue(r);
+                    rows.Add(row);
+                }
+                else break;
             }
-            else if (token == 0xD1)
-            {
-                rows.Add(columns.Select(c => c.Type.ReadValue(r, c.Fixed)).ToArray());
-            }
-            else break;
+            long inserted = engine.BulkInsert(bulkTable, names, rows);
+            bulkTable = null;
+            reply.Done(TokenWriter.DoneToken, TokenWriter.DoneCount, 0xC3, inserted);
         }
-        long inserted = engine.BulkInsert(bulkTarget.Value.Table, columns.Select(c => c.Name).ToList(), rows);
-        bulkTarget = null;
-        reply.Done(TokenWriter.DoneToken, TokenWriter.DoneCount, 0xC3, inserted);
     }
 }

@@ -10,16 +10,16 @@ using System.Windows.Forms;
 
 namespace Telerik.WinControls
 {
-    public enum ElementVisibility { Visible, Hidden, Collapsed }
+    public enum ElementVisibility { Visible }
 
     public enum RadDropDownStyle { DropDown, DropDownList }
 
     /// <summary>Styling of a control's element tree; accepted and ignored.</summary>
     public class RootRadElement
     {
-        public bool ApplyShapeToControl { get; set; }
-        public Rectangle ControlBounds { get; set; }
-        public bool StretchVertically { get; set; }
+        public bool ApplyShapeToControl { set { } }
+        public Rectangle ControlBounds { set { } }
+        public bool StretchVertically { set { } }
     }
 
     /// <summary>A menu entry whose sub-items open beneath it.</summary>
@@ -32,7 +32,6 @@ namespace Telerik.WinControls
 
         public ElementVisibility Visibility
         {
-            get { return Available ? ElementVisibility.Visible : ElementVisibility.Collapsed; }
             set { Available = value == ElementVisibility.Visible; }
         }
     }
@@ -63,7 +62,6 @@ namespace Telerik.WinControls.UI
         public RadLabel() { AutoSize = true; }
         public ContentAlignment TextAlignment
         {
-            get { return TextAlign; }
             set { TextAlign = value; }
         }
         public void BeginInit() { }
@@ -116,19 +114,17 @@ namespace Telerik.WinControls.UI
     {
         public RadDropDownList() { base.DropDownStyle = ComboBoxStyle.DropDownList; }
 
-        public bool DropDownAnimationEnabled { get; set; }
-        public bool ShowImageInEditorArea { get; set; }
+        public bool DropDownAnimationEnabled { set { } }
+        public bool ShowImageInEditorArea { set { } }
 
         public new RadDropDownStyle DropDownStyle
         {
-            get { return base.DropDownStyle == ComboBoxStyle.DropDownList ? RadDropDownStyle.DropDownList : RadDropDownStyle.DropDown; }
             set { base.DropDownStyle = value == RadDropDownStyle.DropDownList ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown; }
         }
 
         public new RadListDataItem SelectedItem
         {
             get { return base.SelectedItem as RadListDataItem; }
-            set { base.SelectedItem = value; }
         }
 
         /// <summary>The Value of the selected item; setting it selects the first item with that Value.</summary>
@@ -155,7 +151,7 @@ namespace Telerik.WinControls.UI
     /// <summary>Grid settings of the master template; accepted and ignored.</summary>
     public class MasterGridViewTemplate : ISupportInitialize
     {
-        public bool AllowDragToGroup { get; set; }
+        public bool AllowDragToGroup { set { } }
         public void BeginInit() { }
         public void EndInit() { }
     }
@@ -168,12 +164,10 @@ namespace Telerik.WinControls.UI
         public string FieldName { get { return column.DataPropertyName; } }
         public int Width
         {
-            get { return column.Width; }
             set { column.Width = value; }
         }
         public bool AllowResize
         {
-            get { return column.Resizable != DataGridViewTriState.False; }
             set { column.Resizable = value ? DataGridViewTriState.True : DataGridViewTriState.False; }
         }
     }
@@ -183,8 +177,6 @@ namespace Telerik.WinControls.UI
         private readonly DataGridView grid;
         internal GridViewColumnCollection(DataGridView grid) { this.grid = grid; }
         public GridViewDataColumn this[string name] { get { return new GridViewDataColumn(grid.Columns[name]); } }
-        public GridViewDataColumn this[int index] { get { return new GridViewDataColumn(grid.Columns[index]); } }
-        public int Count { get { return grid.Columns.Count; } }
     }
 
     public class GridViewCellCancelEventArgs : CancelEventArgs
@@ -210,7 +202,7 @@ namespace Telerik.WinControls.UI
         private readonly MasterGridViewTemplate template = new MasterGridViewTemplate();
 
         public MasterGridViewTemplate MasterTemplate { get { return template; } }
-        public bool ShowGroupPanel { get; set; }
+        public bool ShowGroupPanel { set { } }
 
         public new GridViewColumnCollection Columns { get { return new GridViewColumnCollection(this); } }
 

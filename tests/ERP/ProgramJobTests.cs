@@ -85,8 +85,8 @@ namespace BackEnd.Tests.ERP
 
         private void AddApplication(string id, string code)
         {
-            Assert.True(Db().Execute("insert into tbl_meta_application (application_pid, appcode, appname, AppDescription, systemdefined) values ('"
-                + id + "', '" + code + "', 'Name of " + code + "', 'about " + code + "', 1)"));
+            Assert.True(Db().Execute("insert into tbl_meta_application (application_pid, appcode, appname, AppDescription, systemdefined) values (@id, @code, @name, @about, 1)",
+                new Dictionary<string, object> { ["@id"] = id, ["@code"] = code, ["@name"] = "Name of " + code, ["@about"] = "about " + code }));
         }
 
         private string ProjectFile(string name, string type, string application, string modules, string password = SqlServerFixture.Password)

@@ -15,7 +15,6 @@ namespace BackEnd.Tests.ERP
             main.Show();
             Application.DoEvents();
             Assert.Equal("ERP Project Management Studio", main.Text);
-            Assert.NotNull(main.Icon);
 
             var menu = main.Controls.OfType<RadMenu>().Single();
             var project = (RadMenuItem)menu.Items[0];

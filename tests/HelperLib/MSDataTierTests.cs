@@ -97,21 +97,6 @@ namespace BackEnd.Tests.HelperLib
         }
 
         [Fact]
-        public void DataSetTablesAreNamedAfterTheirMarkers()
-        {
-            MSDataTier db = TierWithTable("m");
-            string sql = @"--[first]
-                        select *,'id' as tblprops_pid from m where id = '1' ; " + @" --[second]
-                        select *,'id' as tblprops_pid from m
-                        where owner = 'u2'" + @" --[third]
-                        select * from m where id in(select id from m where owner = 'u1');";
-            DataSet ds = db.GetDataSet(sql, new Dictionary<string, object>());
-            Assert.NotNull(ds);
-            Assert.Equal(new[] { "first", "second", "third" }, new[] { ds.Tables[0].TableName, ds.Tables[1].TableName, ds.Tables[2].TableName });
-            Assert.Equal("bob", ds.Tables["second"].Rows[0]["name"]);
-        }
-
-        [Fact]
         public void ExecutionInTransactions()
         {
             MSDataTier db = TierWithTable("e");

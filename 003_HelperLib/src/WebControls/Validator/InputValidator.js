@@ -35,7 +35,7 @@ function GetInput(clientId, typeName) {
     return { id: clientId, type: typeName || "" };
 }
 
-var InputValidator = (function () {
+(function () {
     var months = ["january", "february", "march", "april", "may", "june", "july", "august",
         "september", "october", "november", "december"];
 
@@ -170,6 +170,4 @@ var InputValidator = (function () {
 
     if (document.readyState === "loading") document.addEventListener("DOMContentLoaded", hook);
     else hook();
-
-    return { validate: validate };
 })();
