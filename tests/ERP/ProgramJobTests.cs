@@ -240,6 +240,7 @@ namespace BackEnd.Tests.ERP
                     Assert.Equal(0, Db().GetValue("select count(*) from tbl_meta_modules where module_pid = 'Module_BadModule'", null));
                     grid.Rows[0].Cells[2].Value = "1.0.1";
                     TypeModule(grid, "Good Module", "1.2.0", "");
+                    // Moving the current cell added blank rows; the grid drops them when it loses focus, as on a click.
                     Ui.Find<Button>(f, "btnSave").Focus();
                     Click(f, "btnSave");
                 }).File(prj);
