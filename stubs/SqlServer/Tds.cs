@@ -81,26 +81,29 @@ namespace SqlServerStandIn
     sealed class TdsType
     {
         public const byte IntN = 0x26, BitN = 0x68, FltN = 0x6D, DateTimeN = 0x6F, NumericN = 0x6C, Guid = 0x24,
-            NVarChar = 0xE7, BigVarBinary = 0xA5, Image = 0x22;
+            NVarChar = 0xE7, BigVarChar = 0xA7, BigVarBinary = 0xA5, Image = 0x22;
 
         /// <summary>Latin1_General_CI_AS.</summary>
         public static readonly byte[] DefaultCollation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+
+        /// <summary>Code page 1252 of DefaultCollation, the collation that the stand-in hands out and varchar values come in.</summary>
+        private static readonly Encoding Ansi = CodePagesEncodingProvider.Instance.GetEncoding(1252);
 
         public byte Type;
         public int MaxLength;
         public byte Precision, Scale;
         public byte[] Collation = DefaultCollation;
 
-        /// <summary>Values of nvarchar(max) and varbinary(max) come in chunks (PLP).</summary>
+        /// <summary>Values of nvarchar(max), varchar(max) and varbinary(max) come in chunks (PLP).</summary>
         private bool Plp
         {
-            get { return MaxLength == 0xFFFF && (Type == NVarChar || Type == BigVarBinary); }
+            get { return MaxLength == 0xFFFF && (Type == NVarChar || Type == BigVarChar || Type == BigVarBinary); }
         }
 
-        /// <summary>nvarchar, varbinary and image: values with a length of two or four bytes, or PLP.</summary>
+        /// <summary>nvarchar, varchar, varbinary and image: values with a length of two or four bytes, or PLP.</summary>
         private bool VariableLength
         {
-            get { return Type == NVarChar || Type == BigVarBinary || Type == Image; }
+            get { return Type == NVarChar || Type == BigVarChar || Type == BigVarBinary || Type == Image; }
         }
 
         public static TdsType Of(byte type, int maxLength)
@@ -130,6 +133,7 @@ namespace SqlServerStandIn
                     t.Scale = r.ReadByte();
                     break;
                 case NVarChar:
+                case BigVarChar:
                     t.MaxLength = r.ReadUInt16();
                     t.Collation = r.ReadBytes(5);
                     break;
@@ -156,6 +160,7 @@ namespace SqlServerStandIn
                     w.Write(Scale);
                     break;
                 case NVarChar:
+                case BigVarChar:
                     w.Write((ushort)MaxLength);
                     w.Write(Collation);
                     break;
@@ -192,8 +197,8 @@ namespace SqlServerStandIn
                     int len = r.ReadUInt16();
                     bytes = len == 0xFFFF ? null : r.ReadBytes(len);
                 }
-                if (bytes == null || Type != NVarChar) return bytes;
-                return Encoding.Unicode.GetString(bytes);
+                if (bytes == null || Type == BigVarBinary || Type == Image) return bytes;
+                return (Type == NVarChar ? Encoding.Unicode : Ansi).GetString(bytes);
             }
             int length = r.ReadByte();
             if (length == 0) return null;
@@ -239,7 +244,7 @@ namespace SqlServerStandIn
             if (value is DBNull) value = null;
             if (VariableLength)
             {
-                byte[] bytes = value == null ? null : value as byte[] ?? Encoding.Unicode.GetBytes(Sql.ToText(value));
+                byte[] bytes = value == null ? null : value as byte[] ?? (Type == BigVarChar ? Ansi : Encoding.Unicode).GetBytes(Sql.ToText(value));
                 if (Plp)
                 {
                     if (bytes == null)

@@ -102,6 +102,9 @@ namespace BackEnd.Tests.HelperLib
             MSDataTier db = TierWithTable("e");
             Assert.True(db.Execute("insert into e (id, name) values (@id, @name)", new Dictionary<string, object> { ["@id"] = 3, ["@name"] = "cy" }));
             Assert.Equal(1, db.RecordsAffected);
+            var tag = new Dictionary<string, object> { ["@name"] = "gil", ["@tag"] = new OuputParameter(SqlDbType.VarChar) };
+            Assert.True(db.Execute("insert into e (id, name) values (6, @name); set @tag = upper(@name)", tag), db.ErrorMessage);
+            Assert.Equal("GIL", tag["@tag"]);
             Assert.True(db.Execute("update e set born = @born where id = @id", new Dictionary<string, object> { ["@id"] = 3, ["@born"] = "2021-05-06" },
                 new Dictionary<string, SqlDbType> { ["@born"] = SqlDbType.DateTime }));
             Assert.Equal(new DateTime(2021, 5, 6), db.GetValue("select born from e where id = 3", null));
