@@ -62,9 +62,12 @@ namespace ERP_Serialize
                     RadListDataItem item = (RadListDataItem)ddlProjects.SelectedItem;
                     // Module items carry "applicationID|version" in Tag, so ids[0] is the
                     // application ID and ids[1] the version; a Tag without a '|' makes ids[1]
-                    // throw.
-                    String[] ids =item.Tag.C2Str().Split('|');
-                    b = ZipProject(item.Text.C2Str(), _projecttype, ids[0], item.Value.C2Str(), ids[1]);   
+                    // throw. With no module listed nothing is selected and b stays false.
+                    if (item != null)
+                    {
+                        String[] ids =item.Tag.C2Str().Split('|');
+                        b = ZipProject(item.Text.C2Str(), _projecttype, ids[0], item.Value.C2Str(), ids[1]);   
+                    }
                 }
 
                 if (b)
@@ -117,7 +120,7 @@ namespace ERP_Serialize
                             // one module; for modules the application carries only its ID and the
                             // version and name belong to the module.
                             ssqlFilePath = "<Thread Type='Application'>" + Environment.NewLine;
-                            ssqlFilePath += "<Application ID= '" + appID + "' Version='" + veresion + "' Name='" + projectName + "'></Application>" + Environment.NewLine;
+                            ssqlFilePath += "<Application ID= '" + ValueConverter.XmlEncode(appID, true) + "' Version='" + ValueConverter.XmlEncode(veresion, true) + "' Name='" + ValueConverter.XmlEncode(projectName, true) + "'></Application>" + Environment.NewLine;
                             ssqlFilePath += "<Module></Module>" + Environment.NewLine;
                             ssqlFilePath += "</Thread>";
                         }
@@ -125,8 +128,8 @@ namespace ERP_Serialize
                         {
                             threadFileFolderPath = Application.StartupPath + "\\Plugins\\" + projectName + " {" + modID + "}";
                             ssqlFilePath = "<Thread Type='Module'>" + Environment.NewLine;
-                            ssqlFilePath += "<Application ID= '" + appID + "'></Application>" + Environment.NewLine;
-                            ssqlFilePath += "<Module ID='" + modID + "' Version='" + veresion + "' Name='" + projectName + "'></Module>" + Environment.NewLine;
+                            ssqlFilePath += "<Application ID= '" + ValueConverter.XmlEncode(appID, true) + "'></Application>" + Environment.NewLine;
+                            ssqlFilePath += "<Module ID='" + ValueConverter.XmlEncode(modID, true) + "' Version='" + ValueConverter.XmlEncode(veresion, true) + "' Name='" + ValueConverter.XmlEncode(projectName, true) + "'></Module>" + Environment.NewLine;
                             ssqlFilePath += "</Thread>";
                         }
                         // Staging folder is named after the item and its ID, e.g. "Plugins\\Sales
@@ -361,8 +364,9 @@ namespace ERP_Serialize
                                 }
                             }
                             // If no listed module passed the database check, the list is empty and
-                            // setting index 0 has nothing to select.
-                            ddlProjects.SelectedIndex = 0;
+                            // nothing is selected.
+                            if (ddlProjects.Items.Count > 0)
+                                ddlProjects.SelectedIndex = 0;
                         }
 
                     }

@@ -156,20 +156,20 @@ namespace ERP_Serialize
             string cstring = "";
 
 
-            dataString = "<Project Version='1.0' Name='" + txtProjectName.Text.C2Str() + "' Type='Application'>" + Environment.NewLine;
-            dataString += "<Application Name='" + AppName + "' Code='" + AppCode + "' ID='" + AppID + "' Version='" + AppVersion + "' Description='" + AppDesc + "'>" + Environment.NewLine;
+            dataString = "<Project Version='1.0' Name='" + ValueConverter.XmlEncode(txtProjectName.Text.C2Str(), true) + "' Type='Application'>" + Environment.NewLine;
+            dataString += "<Application Name='" + ValueConverter.XmlEncode(AppName, true) + "' Code='" + ValueConverter.XmlEncode(AppCode, true) + "' ID='" + ValueConverter.XmlEncode(AppID, true) + "' Version='" + ValueConverter.XmlEncode(AppVersion, true) + "' Description='" + ValueConverter.XmlEncode(AppDesc, true) + "'>" + Environment.NewLine;
             dataString += "<Modules></Modules>" + Environment.NewLine;
             dataString += " </Application> " + Environment.NewLine;
 
 
             if (Globals.DbConnection.IsTrusted == true)
             {
-                dataString += "<Connection Server='" + Globals.DbConnection.Server + "' Database='" + Globals.DbConnection.Database + "' Uid='' Pwd='' Trusted= 'Yes'  />" + Environment.NewLine;
+                dataString += "<Connection Server='" + ValueConverter.XmlEncode(Globals.DbConnection.Server, true) + "' Database='" + ValueConverter.XmlEncode(Globals.DbConnection.Database, true) + "' Uid='' Pwd='' Trusted= 'Yes'  />" + Environment.NewLine;
                 cstring = "Server=" + Globals.DbConnection.Server + ";Database=" + Globals.DbConnection.Database + ";Trusted_Connection=yes";
             }
             else
             {
-                dataString += "<Connection Server='" + Globals.DbConnection.Server + "' Database='" + Globals.DbConnection.Database + "' Uid='" + Globals.DbConnection.UserName + "' Pwd='" + Globals.DbConnection.Password + "' Trusted= 'No'  />" + Environment.NewLine;
+                dataString += "<Connection Server='" + ValueConverter.XmlEncode(Globals.DbConnection.Server, true) + "' Database='" + ValueConverter.XmlEncode(Globals.DbConnection.Database, true) + "' Uid='" + ValueConverter.XmlEncode(Globals.DbConnection.UserName, true) + "' Pwd='" + ValueConverter.XmlEncode(Globals.DbConnection.Password, true) + "' Trusted= 'No'  />" + Environment.NewLine;
                 cstring = "Server=" + Globals.DbConnection.Server + ";Database=" + Globals.DbConnection.Database + ";Uid=" + Globals.DbConnection.UserName + ";Pwd=" + Globals.DbConnection.Password;
             }
 
@@ -242,14 +242,14 @@ namespace ERP_Serialize
 
         private void lbDeploy_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            DeployProjects dep = new DeployProjects(filePath);
-            dep.ShowDialog();
+            using (DeployProjects dep = new DeployProjects(filePath))
+                dep.ShowDialog();
         }
 
         private void lbCS_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            DatabaseConfiguration dbConfig = new DatabaseConfiguration(false );
-            dbConfig.ShowDialog();
+            using (DatabaseConfiguration dbConfig = new DatabaseConfiguration(false ))
+                dbConfig.ShowDialog();
         }
 
     }

@@ -277,12 +277,12 @@ namespace ERP_Serialize
                             // with spaces removed. For example, "Sales Orders" becomes
                             // "Module_SalesOrders". Line 251 builds the same value, so the file
                             // and the table row share one module_pid.
-                            ModulXML += @"<Module Name='" + dtModules.Rows[i]["Module Name"].C2Str() + "' ID='Module_" + dtModules.Rows[i]["Module Name"].C2Str().Replace(" ", "")
-                                        + "' Version='" + dtModules.Rows[i]["Module Version"].C2Str() + "' Description='" + dtModules.Rows[i]["Description"].C2Str() + "' /> " + Environment.NewLine;
+                            ModulXML += @"<Module Name='" + ValueConverter.XmlEncode(dtModules.Rows[i]["Module Name"].C2Str(), true) + "' ID='Module_" + ValueConverter.XmlEncode(dtModules.Rows[i]["Module Name"].C2Str().Replace(" ", ""), true)
+                                        + "' Version='" + ValueConverter.XmlEncode(dtModules.Rows[i]["Module Version"].C2Str(), true) + "' Description='" + ValueConverter.XmlEncode(dtModules.Rows[i]["Description"].C2Str(), true) + "' /> " + Environment.NewLine;
                         }
                         else
                         {
-                            ModulXML += @"<Module Name='" + dtModules.Rows[i]["Module Name"].C2Str() + "' ID='" + dtModules.Rows[i]["ID"].C2Str() + "' Version='" + dtModules.Rows[i]["Module Version"].C2Str() + "' Description='" + dtModules.Rows[i]["Description"].C2Str() + "' /> " + Environment.NewLine;
+                            ModulXML += @"<Module Name='" + ValueConverter.XmlEncode(dtModules.Rows[i]["Module Name"].C2Str(), true) + "' ID='" + ValueConverter.XmlEncode(dtModules.Rows[i]["ID"].C2Str(), true) + "' Version='" + ValueConverter.XmlEncode(dtModules.Rows[i]["Module Version"].C2Str(), true) + "' Description='" + ValueConverter.XmlEncode(dtModules.Rows[i]["Description"].C2Str(), true) + "' /> " + Environment.NewLine;
                         }
 
                         if (dtModules.Rows[i]["ID"].C2Str() == "")
@@ -320,10 +320,10 @@ namespace ERP_Serialize
 
                 string xmlData = "";
 
-                xmlData = "<Project Version='1.0' Name='" + txtProjectName.Text.C2Str() + "' Type='Modules'>" + Environment.NewLine;
+                xmlData = "<Project Version='1.0' Name='" + ValueConverter.XmlEncode(txtProjectName.Text.C2Str(), true) + "' Type='Modules'>" + Environment.NewLine;
                 // The ID has spaces removed, the same as the application_fid value in the SQL
                 // batch.
-                xmlData += "<Application Name='" + item.Text.C2Str() + "' Code='" + item.Tag.C2Str() + "' ID='" + item.Value.C2Str().Replace(" ", "") + "'>" + Environment.NewLine;
+                xmlData += "<Application Name='" + ValueConverter.XmlEncode(item.Text.C2Str(), true) + "' Code='" + ValueConverter.XmlEncode(item.Tag.C2Str(), true) + "' ID='" + ValueConverter.XmlEncode(item.Value.C2Str().Replace(" ", ""), true) + "'>" + Environment.NewLine;
                 xmlData += @"<Modules>";
                 xmlData += ModulXML;
                 xmlData += @"</Modules>" + Environment.NewLine;
@@ -332,14 +332,14 @@ namespace ERP_Serialize
                 // and password are written as given.
                 if (Globals.DbConnection.IsTrusted)
                 {
-                    xmlData += "<Connection Server='" + server + @"' Database='" + database + "'"
+                    xmlData += "<Connection Server='" + ValueConverter.XmlEncode(server, true) + @"' Database='" + ValueConverter.XmlEncode(database, true) + "'"
                     + @" Uid='' Pwd='' Trusted= 'Yes'  />" + Environment.NewLine;
                     conString = @"server =" + server + @";database=" + database + ";Trusted_Connection=yes";
                 }
                 else
                 {
-                    xmlData += "<Connection Server='" + server + @"' Database='" + database + "'"
-                    + @" Uid='" + user + "' Pwd='" + password + @"' Trusted= 'No'  />" + Environment.NewLine;
+                    xmlData += "<Connection Server='" + ValueConverter.XmlEncode(server, true) + @"' Database='" + ValueConverter.XmlEncode(database, true) + "'"
+                    + @" Uid='" + ValueConverter.XmlEncode(user, true) + "' Pwd='" + ValueConverter.XmlEncode(password, true) + @"' Trusted= 'No'  />" + Environment.NewLine;
                     conString = @"server =" + server + @";database=" + database + ";uid=" + user + ";pwd=" + password + "";
                 }
 
@@ -411,14 +411,14 @@ namespace ERP_Serialize
 
         private void lbDeploy_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            DeployProjects dep = new DeployProjects(filePath);
-            dep.ShowDialog();
+            using (DeployProjects dep = new DeployProjects(filePath))
+                dep.ShowDialog();
         }
 
         private void lbCS_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            DatabaseConfiguration db = new DatabaseConfiguration(false);
-            db.ShowDialog();
+            using (DatabaseConfiguration db = new DatabaseConfiguration(false))
+                db.ShowDialog();
         }
 
         private void gvModuleList_CellBeginEdit(object sender, GridViewCellCancelEventArgs e)

@@ -148,7 +148,7 @@ namespace BackEnd.Tests.ERP
                 .On(fill("Billing", "BIL", "Billing App", "")).Message()
                 .On(fill("Billing", "BIL", "Billing App", "1.0")).Message()
                 .On(fill("Billing", "EXIST", "Billing App", "1.0.0")).Message()
-                .On(fill("Billing", "BIL", "Billing App", "1.2.3")).File(prj);
+                .On(fill("Bill's & Co", "BIL", "Billing App", "1.2.3")).File(prj);
             ui.Run(() => Menu("Project", "New Project", "Application Project"));
 
             Assert.Equal(new[] { "Enter Project Name.", "Enter Application Code.", "Enter Application Name.", "Enter Application Version.",
@@ -157,7 +157,7 @@ namespace BackEnd.Tests.ERP
             Assert.Equal(new object[] { "App_BillingApp", "BIL", "Billing App", "Bills and payments", true }, row.Rows[0].ItemArray);
             var doc = new XmlDocument();
             doc.Load(prj);
-            Assert.Equal("Billing", doc.SelectSingleNode("Project/@Name").Value);
+            Assert.Equal("Bill's & Co", doc.SelectSingleNode("Project/@Name").Value);
             Assert.Equal("Application", doc.SelectSingleNode("Project/@Type").Value);
             XmlNode app = doc.SelectSingleNode("//Application");
             Assert.Equal(new[] { "Billing App", "BIL", "App_BillingApp", "1.2.3", "Bills and payments" },
@@ -198,7 +198,7 @@ namespace BackEnd.Tests.ERP
                     ddl.SelectedValue = "App_Stock";
                     Set(f, "txtProjectName", "Stock");
                     var grid = Ui.Find<RadGridView>(f, "gvModuleList");
-                    TypeModule(grid, "Stock Moves", "1.0.0", "Moves between stores");
+                    TypeModule(grid, "Stock Moves", "1.0.0", "Moves between stores & 'bins'");
                     TypeModule(grid, "Counts", "2.1.0", "Stock taking");
                     Click(f, "btnSave");
                 }).File(prj);
@@ -211,6 +211,7 @@ namespace BackEnd.Tests.ERP
             doc.Load(prj);
             Assert.Equal("Modules", doc.SelectSingleNode("Project/@Type").Value);
             Assert.Equal("STK", doc.SelectSingleNode("//Application/@Code").Value);
+            Assert.Equal("Moves between stores & 'bins'", doc.SelectSingleNode("//Module[@ID='Module_StockMoves']/@Description").Value);
             Assert.Equal(new[] { "Module_StockMoves|1.0.0", "Module_Counts|2.1.0" },
                 doc.SelectNodes("//Module").Cast<XmlNode>().Select(m => m.Attributes["ID"].Value + "|" + m.Attributes["Version"].Value));
         }
@@ -349,7 +350,8 @@ namespace BackEnd.Tests.ERP
             AddApplication("App_Hr", "HR");
             Assert.True(Db().Execute("insert into tbl_meta_modules values ('Module_Leave', 'App_Hr', 'Leave', '', 1, 1); insert into tbl_meta_modules values ('Module_Staff', 'App_Hr', 'Staff', '', 1, 0)"));
             string prj = ProjectFile("Hr", "Modules", "<Application Name='Hr' Code='HR' ID='App_Hr'><Modules/></Application>",
-                "<Module Name='Leave' ID='Module_Leave' Version='1.1.0' /><Module Name='Staff' ID='Module_Staff' Version='1.0.0' /><Module Name='Gone' ID='Module_Gone' Version='1.0.0' />");
+                "<Module Name='Leave &amp; Sick&apos;s' ID='Module_Leave' Version='1.1.0' /><Module Name='Staff' ID='Module_Staff' Version='1.0.0' /><Module Name='Gone' ID='Module_Gone' Version='1.0.0' />");
+            string gone = ProjectFile("Gone", "Modules", "<Application Name='Hr' Code='HR' ID='App_Hr'><Modules/></Application>", "<Module Name='Gone' ID='Module_Gone' Version='1.0.0' />");
             string ghost = ProjectFile("Ghost", "Application", "<Application Name='Ghost' Code='GH' ID='App_Ghost' Version='1.0.0'><Modules/></Application>", "");
             string thr = Path.Combine(dir, "Leave.thr");
             var ui = new Ui()
@@ -366,7 +368,13 @@ namespace BackEnd.Tests.ERP
             var zip = new ZipFile(thr) { Password = "1234" };
             string thread = new StreamReader(zip.GetInputStream(zip.GetEntry("Thread.inf"))).ReadToEnd();
             zip.Close();
-            Assert.Contains("<Module ID='Module_Leave' Version='1.1.0' Name='Leave'>", thread);
+            var inf = new XmlDocument();
+            inf.LoadXml(thread);
+            Assert.Equal(new[] { "Module_Leave", "1.1.0", "Leave & Sick's" }, new[] { "ID", "Version", "Name" }.Select(a => inf.SelectSingleNode("//Module").Attributes[a].Value));
+
+            ui = new Ui().File(gone).On<DeployProjects>(d => Click(d, "btnCreate")).Message().On<DeployProjects>(d => d.Close());
+            ui.Run(() => Menu("Project", "Deploy Project"));
+            Assert.Equal("Error in project deployment.", ui.Messages[0]);
 
             ui = new Ui().File(ghost).Message().On<DeployProjects>(d => d.Close());
             ui.Run(() => Menu("Project", "Deploy Project"));

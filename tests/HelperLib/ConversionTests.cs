@@ -26,6 +26,12 @@ namespace BackEnd.Tests.HelperLib
             Assert.Null("02/01/2020".DateParse("yyyy-MM-dd"));
             Assert.Equal("say \\\"hi\\\"", "say \"hi\"".JSEncode());
             Assert.Equal("\"say\"", ValueConverter.JSEncode("say"));
+            Assert.Equal("null", ValueConverter.JSEncode(new string("NullDBNull".ToCharArray())));
+            Assert.Equal("new Date(2020, 0, 2, 13, 4, 5, 0)", ValueConverter.JSEncode(new DateTime(2020, 1, 2, 13, 4, 5), true));
+            Assert.Equal("\"it\\u0027s\"", ValueConverter.JsonDataEncode("it's"));
+            Assert.Equal("it&apos;s", ValueConverter.XmlEncode("it's", true));
+            Assert.Equal("café", ValueConverter.ToObject<string>(ValueConverter.ToByteArray("café")));
+            Assert.Equal(0, ValueConverter.Deserialize<int>("not serialized"));
         }
 
         [Fact]
@@ -42,6 +48,9 @@ namespace BackEnd.Tests.HelperLib
             Assert.Equal("<DataSet>some rows</DataSet>", File.ReadAllText(back));
 
             Assert.Null(ValueConverter.DecryptFileToStream(enc, "salt-of-test", "wrong"));
+            Assert.ThrowsAny<Exception>(() => ValueConverter.EncryptFile(Path.Combine(dir, "missing.xml"), enc, "salt-of-test", "pass"));
+            Assert.Equal("naïve café", ValueConverter.Decrypt(ValueConverter.Encrypt("naïve café", "salt-of-test", "pass"), "salt-of-test", "pass"));
+            Assert.Equal(string.Empty, ValueConverter.QSDecrypt("not base64!"));
             Directory.Delete(dir, true);
         }
     }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using HelperLib.Data;
 using HelperLib.Data.FilterCollections;
 using Xunit;
@@ -31,6 +33,11 @@ namespace BackEnd.Tests.HelperLib
             Assert.Equal(2, rows.Count);
             Assert.Equal("n1", rows[0]["Name"]);
             Assert.Single(rows[0]);
+
+            var when = new DataTable();
+            when.Columns.Add("When", typeof(DateTime));
+            when.Rows.Add(new DateTime(2020, 1, 2, 13, 45, 0));
+            Assert.Contains("\"13:45\"", DataHelper.JsonSerialize(when, string.Empty, "when:HH:mm", string.Empty, true, true));
 
             Assert.Equal(2, dt.SelectSingle("Name is null")["id"]);
             Assert.Null(dt.SelectSingle("id = 9"));
@@ -74,6 +81,10 @@ namespace BackEnd.Tests.HelperLib
             c.Delete();
             Assert.Empty(byCountry.Find("China"));
             Assert.Equal(2, lt.Rows.Count);
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, byCountry);
+            stream.Position = 0;
+            Assert.Equal("Denver", ((IndexedList)new BinaryFormatter().Deserialize(stream)).FindFirst("USA")["City"]);
             Assert.Contains("\"city\":\"Denver\"", DataHelper.JsonSerialize(lt, "city", string.Empty, string.Empty, true, true));
         }
     }

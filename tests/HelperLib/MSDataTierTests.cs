@@ -82,6 +82,10 @@ namespace BackEnd.Tests.HelperLib
 
             DataSet named = db.GetDataSet("select * from q; select name from q where id = @id", P("@id", 1), "all", "one");
             Assert.Equal(new[] { "all", "one" }, new[] { named.Tables[0].TableName, named.Tables[1].TableName });
+            DataSet joined = db.GetDataSet("SELECT q.name, b.name AS other FROM q JOIN q b ON b.id = q.id + 1", null);
+            Assert.Equal("q", ((DataTable)Assert.Single(joined.Tables)).TableName);
+            Assert.Equal("bob", joined.Tables[0].Rows[0]["other"]);
+            Assert.Equal("bob", db.GetValue("select name from q where name like @LIKE__name", P("@LIKE__name", "b%")));
         }
 
         [Fact]
@@ -178,7 +182,7 @@ namespace BackEnd.Tests.HelperLib
         }
 
         [Fact]
-        public void UnpagedQueriesAndScriptGeneration()
+        public void PagedQueriesAndScriptGeneration()
         {
             MSDataTier db = TierWithTable("g");
             int total;
@@ -191,13 +195,22 @@ namespace BackEnd.Tests.HelperLib
             string json = db.GetPagedJSON("select id, name from g where id = @id", P("@id", 2), 0, -1, "id", "", out total);
             Assert.Equal(1, total);
             Assert.Equal("[{\"id\":2,\"name\":\"bob\"}]", json.Replace("\r", "").Replace("\n", "").Replace(" ", ""));
+            page = db.GetPagedTable(BaseDataTier.FBEGIN + "select id, name from g" + BaseDataTier.FEND, null, 1, 1, "id", "name desc", out total);
+            Assert.Equal(2, total);
+            Assert.Equal("ann", ((DataRow)Assert.Single(page.Rows))["name"]);
+            list = db.GetPagedList("declare @n int; " + BaseDataTier.FBEGIN + "select id, name from g" + BaseDataTier.FEND, null, 0, 1, "id", "", out total);
+            Assert.Equal(2, total);
+            Assert.Equal(new[] { "id", "name" }, Assert.Single(list).Keys);
+            Assert.Equal("ann", list[0]["name"]);
 
-            Assert.Equal("insert into g(id,name,born) values(1,'ann','2020-01-02')", db.GenerateInsertUpdateSql("insert", "select id, name, born from g where id = 1", "g", "id", false, null).Trim());
+            Assert.Equal("insert into g(id,name,born) values(1,'ann','2020-01-02 00:00:00.000')", db.GenerateInsertUpdateSql("insert", "select id, name, born from g where id = 1", "g", "id", false, null).Trim());
             Assert.Equal("update g set name='bob',born=null where id = 2", db.GenerateInsertUpdateSql("UPDATE", "select id, name, born from g where id = 2", "g", "id", false, null).Trim());
+            Assert.True(db.Execute("update g set born = '2020-01-02 13:45:30' where id = 1"));
             string replace = db.GenerateInsertUpdateSql("REPLACE", "select id, name, born from g", "g", "id", false, null);
-            Assert.True(db.Execute("update g set name = 'changed' where id = 1; delete from g where id = 2"));
+            Assert.True(db.Execute("update g set name = 'changed', born = null where id = 1; delete from g where id = 2"));
             Assert.True(db.Execute(replace), db.ErrorMessage);
             Assert.Equal(new object[] { "ann", "bob" }, db.GetDataTable("select name from g order by id", null).Rows.Cast<DataRow>().Select(r => r["name"]));
+            Assert.Equal(new DateTime(2020, 1, 2, 13, 45, 30), db.GetValue("select born from g where id = 1", null));
         }
     }
 }

@@ -18,6 +18,8 @@ namespace BackEnd.Tests.HelperLib
             Assert.Equal(201, nations.Length);
             Assert.DoesNotContain(null, nations);
             Assert.Contains("Maltese", nations);
+            foreach (string once in new[] { "Central African Republic", "Chad", "Cook Islands", "Denmark", "Greece", "Greenland", "Seychelles", "Sierra Leone" })
+                Assert.Single(nations, once);
         }
 
         [Fact]

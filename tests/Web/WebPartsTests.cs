@@ -154,6 +154,12 @@ namespace BackEnd.Tests.Web
             zip.CustomMessage = "Zip has five digits.";
             var kind = form.Rule("kind", InputRule.TypeOfValidation.Index, true, "Kind");
             kind.MinValue = 1;
+            var until = form.Rule("until", InputRule.TypeOfValidation.Compare, false, "Until");
+            until.ControlToCompare = form.Inputs["born"];
+            until.Sign = InputRule.CompareSign.GreaterThan;
+            until.CompareDataType = typeof(DateTime);
+            until.DateFormat = "dd/MM/yyyy";
+            until.CompareTitle = "Born";
             var same = form.Rule("same", InputRule.TypeOfValidation.Compare, false, "Same");
             same.ControlToCompare = form.Inputs["from"];
             same.Sign = InputRule.CompareSign.Equal;
@@ -162,9 +168,11 @@ namespace BackEnd.Tests.Web
 
             form.Set("code", "ab", "age", "x", "score", "11", "born", "31/02/2020", "to", "1", "from", "2", "zip", "123", "kind", "0", "same", "3");
             Assert.True(form.Validations.ValidationFailed());
+            Call(form.Page, "OnPreRender", EventArgs.Empty);
             var blocks = new StringWriter();
             typeof(ClientScriptManager).GetMethod("WriteClientScriptBlocks", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form.Page.ClientScript, new object[] { new HtmlTextWriter(blocks) });
             Assert.Matches("alert\\(\"Name is required\\.\\\\r\\\\n[^\r\n]*\"\\);", blocks.ToString());
+            Assert.Contains("var inputRules = new Array(", blocks.ToString());
             Assert.Equal(new[]
             {
                 "Name is required.", "Code must be at least 3 characters or leave it empty", "Age must be a number",
@@ -172,15 +180,16 @@ namespace BackEnd.Tests.Web
                 "To must be greater than From.", "Zip has five digits.", "Please, select an item in Kind.", "Same must be equal with From.",
             }, form.Messages());
 
-            form.Set("name", "Ann", "code", "abcdef", "age", "", "score", "", "born", "", "to", "", "zip", "");
+            form.Set("name", "Ann", "code", "abcdef", "age", "", "score", "", "born", "", "to", "", "zip", "", "until", "someday");
             Assert.Equal(new[] { "Code may not be greater than 3 and 5 characters or leave it empty", "Age is required.", "Score is required.", "To is required." },
                 form.Messages().Take(4));
+            Assert.Contains("Until must be greater than Born.", form.Messages());
 
-            form.Set("code", "abcd", "age", "40", "score", "10", "born", "29/02/2020", "to", "3", "zip", "12345", "kind", "2", "same", "2");
+            form.Set("code", "abcd", "age", "40", "score", "10", "born", "29/02/2020", "to", "3", "zip", "12345", "kind", "2", "same", "2", "until", "01/03/2020");
             Assert.False(form.Validations.ValidationFailed());
 
             string script = (string)Call(form.Validations, "ScriptPre");
-            Assert.Equal(10, Regex.Matches(script, "new InputRule\\(").Count);
+            Assert.Equal(11, Regex.Matches(script, "new InputRule\\(").Count);
             Assert.Contains("GetInput(\"code\", \"TEXTBOX\"),\r\n", script.Replace("\n", "\r\n").Replace("\r\r", "\r"));
             Assert.Contains(", 3, 5)", script);
             Assert.Contains("GetInput(\"from\"), \">\", \"DOUBLE\", \"From\"", script);

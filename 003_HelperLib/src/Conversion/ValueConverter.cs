@@ -611,7 +611,7 @@ namespace HelperLib.Conversion
             try
             {
                 if (typeof(T) == typeof(string))
-                    return (T)Convert.ChangeType(Encoding.ASCII.GetString(arr), typeof(T));
+                    return (T)Convert.ChangeType(Encoding.UTF8.GetString(arr), typeof(T));
 
 
                 BinaryFormatter bFormatter = new BinaryFormatter();
@@ -703,13 +703,14 @@ namespace HelperLib.Conversion
             try
             {
                 LosFormatter formatter = new LosFormatter();
-                FileStream fs = new FileStream(path, FileMode.Open,
-                                              FileAccess.Read);
-                StreamReader sr = new StreamReader(fs);
-                value = formatter.Deserialize(sr.BaseStream);
+                using (FileStream fs = new FileStream(path, FileMode.Open,
+                                              FileAccess.Read))
+                {
+                    StreamReader sr = new StreamReader(fs);
+                    value = formatter.Deserialize(sr.BaseStream);
 
-                sr.Close();
-                fs.Close();
+                    sr.Close();
+                }
             }
             catch (Exception) { }
 
@@ -729,7 +730,7 @@ namespace HelperLib.Conversion
             }
             catch (Exception) { }
 
-            return (T)value;
+            return value is T ? (T)value : default(T);
         }
         #endregion
 
@@ -777,7 +778,7 @@ namespace HelperLib.Conversion
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
 
         /// <summary>
@@ -868,7 +869,7 @@ namespace HelperLib.Conversion
         {
             string raw = ValueConverter.Str(input);
 
-            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(raw);
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(raw);
 
             //AES implementation
             RijndaelManaged rmCrypto = new RijndaelManaged();
@@ -952,7 +953,7 @@ namespace HelperLib.Conversion
                 rmCrypto.IV = ivBytes;
 
 
-                string tx = System.Text.Encoding.ASCII.GetString(rmCrypto.CreateDecryptor().TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length));
+                string tx = System.Text.Encoding.UTF8.GetString(rmCrypto.CreateDecryptor().TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length));
                 result = tx; //return
             }
             catch { }
@@ -1132,9 +1133,9 @@ namespace HelperLib.Conversion
                 Encoding encoding = System.Text.Encoding.UTF8;
                 return encoding.GetString(ms.ToArray());
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                return string.Empty;
             }
         }
 
@@ -1220,13 +1221,14 @@ namespace HelperLib.Conversion
         /// </summary>
         public static string JSEncode(object str, bool newDateTime)
         {
-            if (str == null || str == (object)"NullDBNull")
+            if (str == null || "NullDBNull".Equals(str))
                 return "null";
 
             if (str is DateTime)
             {
                 if (newDateTime)
-                    return "new Date(" + Date(str).ToString("yyyy, MM , dd , wss , 0") + ")";
+                    return "new Date(" + Date(str).ToString("yyyy, ", CultureInfo.InvariantCulture) + (Date(str).Month - 1) +
+                        Date(str).ToString(", d, H, m, s, 0", CultureInfo.InvariantCulture) + ")";
                 else
                     return "/Date(" + (new TimeSpan(((DateTime)str).Ticks - new DateTime(1970, 1, 1).Ticks)).TotalMilliseconds +
                         ")/";
@@ -1300,7 +1302,7 @@ namespace HelperLib.Conversion
             return "\"" + Str(str)
                         .Replace("\\", "\\\\")
                         .Replace("\"", "\\\"")
-                        .Replace("'", "\\'")
+                        .Replace("'", "\\u0027")
                         .Replace("<", "\\u0026lt;")
                         .Replace(">", "\\u0026gt;")
                         .Replace("\n", "\\n")
@@ -1321,7 +1323,7 @@ namespace HelperLib.Conversion
                 return xmlString.ToString()
                                 .Replace("&", "&amp;")
                                 .Replace("\"", "&quot;")
-                                .Replace("'", "&quot;")
+                                .Replace("'", "&apos;")
                                 .Replace("<", "&lt;")
                                 .Replace(">", "&gt;")
                                 .Replace("\t", "&#x9;")

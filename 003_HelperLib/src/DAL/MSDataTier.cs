@@ -10,6 +10,7 @@ using HelperLib.Logging;
 using HelperLib.Conversion;
 using HelperLib.Extensions;
 using System.Data.Common;
+using System.Globalization;
 using HelperLib.Store;
 
 namespace HelperLib.DAL
@@ -221,15 +222,15 @@ namespace HelperLib.DAL
                 //assigning proper table name
                 if (command.CommandType == CommandType.Text)
                 {
-                    string pattern = @"--\[\w+\]|FROM\s[\[\d\w\]\.]+\s|FROM\s[\[\d\w\]\.]+[0-9]*\s|FROM\s[\[\d\w\]\.]+[a-zA-Z]*\s|JOIN\s[\[\d\w\]\.]+\s|JOIN\s[\[\d\w\]\.]+[0-9]*\s|JOIN\s[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=delete\s)[\[\d\w\]\.]+\s|(?<=delete\s)[\[\d\w\]\.]+[0-9]*\s|(?<=delete\s)[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=update\s)[\[\d\w\]\.]+\s|(?<=update\s)[\[\d\w\]\.]+[0-9]*\s|(?<=update\s)[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=insert\sinto\s)[\[\d\w\]\.]+\s|(?<=insert\sinto\s)[\[\d\w\]\.]+[0-9]*\s|(?<=insert\sinto\s)[\[\d\w\]\.]+[a-zA-Z]*\s";
+                    string pattern = @"--\[\w+\]|(?<=FROM\s)[\[\d\w\]\.]+\s|(?<=FROM\s)[\[\d\w\]\.]+[0-9]*\s|(?<=FROM\s)[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=JOIN\s)[\[\d\w\]\.]+\s|(?<=JOIN\s)[\[\d\w\]\.]+[0-9]*\s|(?<=JOIN\s)[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=delete\s)[\[\d\w\]\.]+\s|(?<=delete\s)[\[\d\w\]\.]+[0-9]*\s|(?<=delete\s)[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=update\s)[\[\d\w\]\.]+\s|(?<=update\s)[\[\d\w\]\.]+[0-9]*\s|(?<=update\s)[\[\d\w\]\.]+[a-zA-Z]*\s|(?<=insert\sinto\s)[\[\d\w\]\.]+\s|(?<=insert\sinto\s)[\[\d\w\]\.]+[0-9]*\s|(?<=insert\sinto\s)[\[\d\w\]\.]+[a-zA-Z]*\s";
                     Regex rg = new Regex(pattern);
                     MatchCollection matches = rg.Matches(strsql);
-                    if (ds.Tables.Count != matches.Count)
+                    if (ds.Tables.Count > matches.Count)
                     {
                         ErrorMessage = "Too many result sets have been retrieved, please check if sql statement is returning more than once.";
                         return null;
                     }
-                    for (int i = 0; i < matches.Count; i++)
+                    for (int i = 0; i < ds.Tables.Count; i++)
                     {
                         ds.Tables[i].TableName = matches[i].Value.Trim(' ', '-', '[', ']');
                     }
@@ -528,7 +529,7 @@ namespace HelperLib.DAL
             {
                 if (newline)
                 {
-                    result = result.Substring(0, result.Length - separator.Length - 1);
+                    result = result.Substring(0, result.Length - "\r\n".Length);
                 }
                 else
                 {
@@ -702,8 +703,8 @@ namespace HelperLib.DAL
             string prefix = string.Empty;
             if (strsql.Contains(";"))
             {
-                prefix = strsql.Substring(0, strsql.IndexOf(";"));
-                strsql = strsql.Substring(strsql.IndexOf(";"));
+                prefix = strsql.Substring(0, strsql.IndexOf(";") + 1);
+                strsql = strsql.Substring(strsql.IndexOf(";") + 1);
             }
             int fromIndex = strsql.ToLower().IndexOf(" from ");
             bool hasCTE = (fromIndex > -1 && strsql.Contains(FBEGIN) && fromIndex < strsql.IndexOf(FBEGIN));
@@ -731,13 +732,13 @@ namespace HelperLib.DAL
             }
             else
             {
-                result = "select count(1) over() [nuam_kodn_aeos], ";
-                result = result + "ROW_NUMBER() OVER (" + pageIndex + ") AS [ROW_ID_GENERATED], " + recordCount + "; ";
-                result = result + " from " + strsql.Replace(mainSql, " 1 ") + ") as ";
                 if (sortKey.Trim() == string.Empty) { sortKey = indexColumn; }
-                result = result + " where [nuam_kodn_aeos] between (" + recordCount + " and (" + recordCount + ")";
-                result += " da_";
-                result = result + "select row_number() over (order by " + strsql.Replace(mainSql, (hasCTE ? string.Empty : FBEGIN) + "select " + sortKey + " ) num from " + mainSql) + ")";
+                result = "select * from (select count(1) over() [nuam_kodn_aeos], ";
+                result = result + "ROW_NUMBER() OVER (order by " + sortKey + ") AS [row_id_generated], * ";
+                result = result + " from (" + mainSql + ") as da_) as ";
+                result = result + "pg where [row_id_generated] between " + rs + " and " + (rs + recordCount - 1);
+                result += " order by [row_id_generated]";
+                result = strsql.Replace(mainSql, (hasCTE ? string.Empty : FBEGIN) + result);
             }
             result = prefix + result.Replace(JOIN, string.Empty).Replace(FBEGIN, string.Empty).Replace(FEND, string.Empty);
 
@@ -877,7 +878,7 @@ namespace HelperLib.DAL
             if (this.mainConnection.State != System.Data.ConnectionState.Closed || this.mainConnection.State != System.Data.ConnectionState.Broken)
             {
                 try { trans.Commit(); }
-                catch (Exception) { }
+                catch (Exception ex) { ErrorMessage = ex.Message; }
                 finally { this.mainConnection.Close(); }
             }
         }
@@ -1491,7 +1492,7 @@ namespace HelperLib.DAL
                     else if (!(pair.Value is Array) || pair.Value is byte[])
                     {
                         SqlParameter param = new SqlParameter(pair.Key, (pair.Value == null || (pair.Value is int && ((int)pair.Value) == ValueConverter.NullInt) ? DBNull.Value : pair.Value));
-                        if (param.SqlDbType == SqlDbType.NVarChar && pair.Key.StartsWith("@LIKE__")) param.SqlDbType = SqlDbType.DateTime;
+                        if (param.SqlDbType == SqlDbType.NVarChar && pair.Key.StartsWith("@LIKE__")) param.SqlDbType = SqlDbType.VarChar;
                         dmlCommand.Parameters.Add(param);
                     }
                 }
@@ -1644,7 +1645,7 @@ namespace HelperLib.DAL
                     {
                         param.Size = (param.Size > 0 ? 0 : 1);
                     }
-                    if (param.SqlDbType == SqlDbType.NVarChar && pair.Key.StartsWith("@LIKE__")) param.SqlDbType = SqlDbType.DateTime;
+                    if (param.SqlDbType == SqlDbType.NVarChar && pair.Key.StartsWith("@LIKE__")) param.SqlDbType = SqlDbType.VarChar;
                     result += "declare " + param.ParameterName + " " + param.SqlDbType.ToString() + " " + (param.SqlDbType == SqlDbType.VarChar || param.SqlDbType == SqlDbType.NVarChar ? "(" + (param.Size <= 0 ? "max" : param.Size.C2Str()) + ")" : string.Empty) + "; ";
                     result += "set " + param.ParameterName + "=" + ParamToSql(param) + "; ";
                 }
@@ -1728,7 +1729,7 @@ namespace HelperLib.DAL
             }
             else if (t == typeof(DateTime))
             {
-                return "'" + v.C2Date().ToString("yyyy-MM-dd") + "'";
+                return "'" + v.C2Date().ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
             }
             else if (t == typeof(bool))
             {
@@ -1795,11 +1796,11 @@ namespace HelperLib.DAL
 
                 if (mode == "REPLACE")
                 {
-                    sb.AppendLine("if exists(select * from " + tableName + " where " + pidCol + " = " + outRow[pidCol].C2Str() + ")");
+                    sb.AppendLine("if exists(select * from " + tableName + " where " + pidCol + " = " + ColToSql(dt.Columns[pidCol].DataType, outRow[pidCol]) + ")");
                 }
                 if (mode == "UPDATE" || mode == "REPLACE")
                 {
-                    sb.AppendLine("update " + tableName + " set " + updSql + " where " + pidCol + " = " + outRow[pidCol].C2Str());
+                    sb.AppendLine("update " + tableName + " set " + updSql + " where " + pidCol + " = " + ColToSql(dt.Columns[pidCol].DataType, outRow[pidCol]));
                 }
                 if (mode == "INSERT")
                 {

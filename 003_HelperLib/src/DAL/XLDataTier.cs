@@ -216,11 +216,10 @@ namespace HelperLib.DAL
                 {
                     string tag = '[' + columnInfo.Tag.Replace("]", string.Empty) + ']';
                     // If a cell's text starts with "=", the column yields Val() of the cell, or 0
-                    // when the cell is null or empty. Otherwise it yields only the first character
-                    // of the cell. For example, "=12" gives 0 because Val stops at "=", and "abc"
-                    // gives "a".
+                    // when the cell is null or empty. Otherwise it yields the cell as it is. For
+                    // example, "=12" gives 0 because Val stops at "=", and "abc" gives "abc".
                     colSelect += " IIf(Left(CStr(" + tag + "),1)='='," + "iif(isnull(" + tag + ") or " + tag +
-                        "='',0,val(" + tag + ")),Left(" + tag + ",1))" + " as " + columnInfo.DisplayName.Replace(".", "_") + ",";
+                        "='',0,val(" + tag + "))," + tag + ")" + " as " + columnInfo.DisplayName.Replace(".", "_") + ",";
                 }
             }
             // This removes the trailing comma. If no column had a tag, colSelect stays empty and

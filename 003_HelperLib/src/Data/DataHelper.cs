@@ -211,10 +211,9 @@ namespace HelperLib.Data
             // all columns.
             columns = "|" + columns.Replace(" ", string.Empty).Trim(' ', '|').ToLower() + "|";
             jsons.AppendLine("{");
-            // Format pairs are lower-cased to match the lower-cased column name. This also
-            // lower-cases the format text itself, so case-sensitive specifiers such as "MM" become
-            // "mm".
-            columnDataFormats = columnDataFormats.Trim().Replace(" ", string.Empty).ToLower();
+            // Format pairs keep their case, so case-sensitive specifiers such as "MM" stay as
+            // they are; column names are matched without regard to case.
+            columnDataFormats = columnDataFormats.Trim().Replace(" ", string.Empty);
             defaultDateFormat = defaultDateFormat.Trim();
             string[] colDataFormats = columnDataFormats.Split('|');
             // Pipes are added only after the split, so the colDataFormats entries stay unwrapped.
@@ -244,19 +243,19 @@ namespace HelperLib.Data
                         {
                             val = "null, ";
                         }
-                        else if (columnDataFormats.Contains(
+                        else if (columnDataFormats.ToLower().Contains(
                                 "|" + dt.Columns[c].ColumnName.ToLower() + ":"))
                         {
                             // Every matching pair is applied in turn, so when a column is listed
                             // twice the last pair wins.
                             for (int f = 0; f < colDataFormats.Length; f++)
                             {
-                                if (colDataFormats[f].StartsWith(dt.Columns[c].ColumnName.ToLower() + ":"))
+                                if (colDataFormats[f].ToLower().StartsWith(dt.Columns[c].ColumnName.ToLower() + ":"))
                                 {
                                     // Only the text after the first ':' is used as the format. For
                                     // "amount:n2" this gives "{0:n2}", and the result is always
                                     // quoted as a string.
-                                    val = "\"" + string.Format("{0:" + colDataFormats[f].Split(':').GetValue(1) + "}", dr[c]) + "\", ";
+                                    val = "\"" + string.Format("{0:" + colDataFormats[f].Substring(colDataFormats[f].IndexOf(':') + 1) + "}", dr[c]) + "\", ";
                                 }
                             }
                         }
@@ -319,7 +318,7 @@ namespace HelperLib.Data
             LiteTable dt = dr.Table;
             columns = "|" + columns.Replace(" ", string.Empty).Trim(' ', '|').ToLower() + "|";
             jsons.AppendLine("{");
-            columnDataFormats = columnDataFormats.Trim().Replace(" ", string.Empty).ToLower();
+            columnDataFormats = columnDataFormats.Trim().Replace(" ", string.Empty);
             defaultDateFormat = defaultDateFormat.Trim();
             string[] colDataFormats = columnDataFormats.Split('|');
             columnDataFormats = "|" + columnDataFormats + "|";
@@ -345,14 +344,14 @@ namespace HelperLib.Data
                         {
                             val = "null, ";
                         }
-                        else if (columnDataFormats.Contains(
+                        else if (columnDataFormats.ToLower().Contains(
                                 "|" + dt.Columns[c].ColumnName.ToLower() + ":"))
                         {
                             for (int f = 0; f < colDataFormats.Length; f++)
                             {
-                                if (colDataFormats[f].StartsWith(dt.Columns[c].ColumnName.ToLower() + ":"))
+                                if (colDataFormats[f].ToLower().StartsWith(dt.Columns[c].ColumnName.ToLower() + ":"))
                                 {
-                                    val = "\"" + string.Format("{0:" + colDataFormats[f].Split(':').GetValue(1) + "}", dr[c]) + "\", ";
+                                    val = "\"" + string.Format("{0:" + colDataFormats[f].Substring(colDataFormats[f].IndexOf(':') + 1) + "}", dr[c]) + "\", ";
                                 }
                             }
                         }
@@ -403,7 +402,7 @@ namespace HelperLib.Data
             StringBuilder jsons = new StringBuilder();
             columns = "|" + columns.Replace(" ", string.Empty).Trim(' ', '|').ToLower() + "|";
             jsons.AppendLine("{");
-            columnDataFormats = columnDataFormats.Trim().Replace(" ", string.Empty).ToLower();
+            columnDataFormats = columnDataFormats.Trim().Replace(" ", string.Empty);
             defaultDateFormat = defaultDateFormat.Trim();
             string[] colDataFormats = columnDataFormats.Split('|');
             columnDataFormats = "|" + columnDataFormats + "|";
@@ -431,14 +430,14 @@ namespace HelperLib.Data
                         {
                             val = "null, ";
                         }
-                        else if (columnDataFormats.Contains(
+                        else if (columnDataFormats.ToLower().Contains(
                                 "|" + dr.GetName(c).ToLower() + ":"))
                         {
                             for (int f = 0; f < colDataFormats.Length; f++)
                             {
-                                if (colDataFormats[f].StartsWith(dr.GetName(c).ToLower() + ":"))
+                                if (colDataFormats[f].ToLower().StartsWith(dr.GetName(c).ToLower() + ":"))
                                 {
-                                    val = "\"" + string.Format("{0:" + colDataFormats[f].Split(':').GetValue(1) + "}", dr[c]) + "\", ";
+                                    val = "\"" + string.Format("{0:" + colDataFormats[f].Substring(colDataFormats[f].IndexOf(':') + 1) + "}", dr[c]) + "\", ";
                                 }
                             }
                         }

@@ -3,6 +3,7 @@ namespace HelperLib.Data
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Runtime.Serialization;
 
     /// <summary>
     /// Index over one or more columns of a LiteTable, used for fast row lookups by column values.
@@ -31,6 +32,15 @@ namespace HelperLib.Data
         internal IndexedList(LiteTable owner)
         {
             table = owner;
+        }
+
+        /// <summary>
+        /// The index is not serialized; it starts empty again and Create rebuilds it on the next lookup.
+        /// </summary>
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            _indexes = new Dictionary<string, Dictionary<string, HashSet<LiteRow>>>(StringComparer.OrdinalIgnoreCase);
         }
 
         internal string[] ColNames()
@@ -69,15 +79,14 @@ namespace HelperLib.Data
                 Dictionary<string, HashSet<LiteRow>> dict = _indexes[colName];
                 HashSet<LiteRow> rowCollection = null;
 
-                // An array value means OR across its items. The cast to object[] fails for typed
-                // arrays such as string[] or int[].
+                // An array value means OR across its items, whatever the array's element type.
                 if (data[i] is Array)
                 {
-                    var ag = (object[])data[i];
+                    var ag = (Array)data[i];
                     for (int j = 0; j < ag.Length; j++)
                     {
                         HashSet<LiteRow> temp = null;
-                        dict.TryGetValue(HelperLib.Conversion.ValueConverter.Str(ag[j]), out temp);
+                        dict.TryGetValue(HelperLib.Conversion.ValueConverter.Str(ag.GetValue(j)), out temp);
                         if (j == 0)
                         {
                             // The first hit is cloned so that later UnionWith and IntersectWith

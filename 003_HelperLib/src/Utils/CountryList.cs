@@ -363,14 +363,14 @@ namespace HelperLib.Utils
             retNationArr[40] = Resources.Common.Constants.countryCapeVerde;
             retNationArr[41] = Resources.Common.Constants.countryCayman;
             retNationArr[42] = Resources.Common.Constants.countryCentralAfricanRepublic;
-            retNationArr[43] = Resources.Common.Constants.countryCentralAfricanRepublic;
+            retNationArr[43] = Resources.Common.Constants.countryChad;
             retNationArr[44] = Resources.Common.Constants.countryChile;
             retNationArr[45] = Resources.Common.Constants.countryChina;
             retNationArr[46] = Resources.Common.Constants.countryChristmasIsland;
             retNationArr[47] = Resources.Common.Constants.countryCocosIslands;
             retNationArr[48] = Resources.Common.Constants.countryColombia;
             retNationArr[49] = Resources.Common.Constants.countryComoros;
-            retNationArr[50] = Resources.Common.Constants.countryDenmark;
+            retNationArr[50] = Resources.Common.Constants.countryCook;
             retNationArr[51] = Resources.Common.Constants.countryCongo;
             retNationArr[52] = Resources.Common.Constants.countryCongo;
             retNationArr[53] = Resources.Common.Constants.countryCostaRica;
@@ -410,7 +410,7 @@ namespace HelperLib.Utils
             retNationArr[87] = Resources.Common.Constants.countryGhana;
             retNationArr[88] = Resources.Common.Constants.countryGibraltar;
             retNationArr[89] = Resources.Common.Constants.countryGreece;
-            retNationArr[90] = Resources.Common.Constants.countryGreece;
+            retNationArr[90] = Resources.Common.Constants.countryGreenland;
             retNationArr[91] = Resources.Common.Constants.countryGuadeloupe;
             retNationArr[92] = Resources.Common.Constants.countryGuam;
             retNationArr[93] = Resources.Common.Constants.countryGuatemala;
@@ -517,7 +517,7 @@ namespace HelperLib.Utils
             retNationArr[194] = Resources.Common.Constants.countrySenegal;
             retNationArr[195] = Resources.Common.Constants.countrySerbia;
             retNationArr[196] = Resources.Common.Constants.countrySeychelles;
-            retNationArr[197] = Resources.Common.Constants.countrySeychelles;
+            retNationArr[197] = Resources.Common.Constants.countrySierraLeone;
             retNationArr[198] = Resources.Common.Constants.countrySlovakia;
             retNationArr[199] = Resources.Common.Constants.countrySlovenia;
             // Last slot: 200 is the highest index that fits the 201 declared for retNationArr.

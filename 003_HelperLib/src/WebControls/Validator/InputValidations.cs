@@ -84,11 +84,11 @@ namespace HelperLib.WebControls.Validator
                     ScriptManager sMgr = ScriptManager.GetCurrent(p);
                     if (sMgr != null && sMgr.IsInAsyncPostBack)
                     {
-                        ScriptManager.RegisterClientScriptBlock(p, p.GetType(), DateTime.Now.ToString("yyyyMMMddhhmmsstt"), "alert(\"" + msg.JSEncode() + "\");", true);
+                        ScriptManager.RegisterClientScriptBlock(p, p.GetType(), "alert" + DateTime.Now.ToString("yyyyMMMddhhmmsstt"), "alert(\"" + msg.JSEncode() + "\");", true);
                     }
                     else
                     {
-                        p.ClientScript.RegisterClientScriptBlock(p.GetType(), DateTime.Now.ToString("yyyyMMMddhhmmsstt"), "alert(\"" + msg.JSEncode() + "\");", true);
+                        p.ClientScript.RegisterClientScriptBlock(p.GetType(), "alert" + DateTime.Now.ToString("yyyyMMMddhhmmsstt"), "alert(\"" + msg.JSEncode() + "\");", true);
                     }
                 }
             }
@@ -322,26 +322,25 @@ namespace HelperLib.WebControls.Validator
                     DateTime? date1 = inputValue.DateParse(rule.DateFormat);
                     DateTime? date2 = compareValue.DateParse(rule.DateFormat);
 
-                    // These are nullable comparisons. If either date fails to parse, every
-                    // relational operator returns false, so the ordering checks never fail. Equals
-                    // fails when only one side is null.
+                    // These are nullable comparisons. An input that does not parse fails the
+                    // ordering checks; Equals fails when only one side is null.
                     if (rule.Sign == InputRule.CompareSign.Equal && date1 != date2)
                     {
                         scr = rule.Title + " must be equal with " + rule.CompareTitle + ".";
                     }
-                    else if (rule.Sign == InputRule.CompareSign.GreaterThan && date1 <= date2)
+                    else if (rule.Sign == InputRule.CompareSign.GreaterThan && (date1 == null || date1 <= date2))
                     {
                         scr = rule.Title + " must be greater than " + rule.CompareTitle + ".";
                     }
-                    else if (rule.Sign == InputRule.CompareSign.GreaterThanEqualTo && date1 < date2)
+                    else if (rule.Sign == InputRule.CompareSign.GreaterThanEqualTo && (date1 == null || date1 < date2))
                     {
                         scr = rule.Title + " must be greater than or equal to " + rule.CompareTitle + ".";
                     }
-                    else if (rule.Sign == InputRule.CompareSign.LessThan && date1 >= date2)
+                    else if (rule.Sign == InputRule.CompareSign.LessThan && (date1 == null || date1 >= date2))
                     {
                         scr = rule.Title + " must be less than " + rule.CompareTitle + ".";
                     }
-                    else if (rule.Sign == InputRule.CompareSign.LessThanEqualTo && date1 > date2)
+                    else if (rule.Sign == InputRule.CompareSign.LessThanEqualTo && (date1 == null || date1 > date2))
                     {
                         scr = rule.Title + " must be less than or equal to " + rule.CompareTitle + ".";
                     }

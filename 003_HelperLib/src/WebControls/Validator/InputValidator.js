@@ -95,7 +95,7 @@ function GetInput(clientId, typeName) {
     }
 
     function compare(a, b, sign) {
-        if (a === null || b === null) return sign === "==" ? a === b : true;
+        if (a === null || b === null) return sign === "==" ? a === b : a !== null;
         a = a.valueOf(); b = b.valueOf();
         return sign === ">" ? a > b : sign === ">=" ? a >= b : sign === "<" ? a < b : sign === "<=" ? a <= b : a === b;
     }
