@@ -33,7 +33,7 @@ namespace BackEnd.Tests.SqlServer
             var start = new ProcessStartInfo("dotnet")
             {
                 Arguments = string.Join(" ", "\"" + dll + "\"", "0", "\"" + DataFolder + "\"", User, Password,
-                    "\"erp3=" + Path.Combine(Root, "001_ERPSerialize", "Database", "erp3.sql") + "\"",
+                    "\"erp3=" + Path.Combine(Root, "ERP_Serialize", "Database", "erp3.sql") + "\"",
                     "\"testdb=" + Path.Combine(Root, "tests", "SqlServer", "testdb.sql") + "\""),
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
