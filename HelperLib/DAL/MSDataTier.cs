@@ -586,8 +586,8 @@ namespace HelperLib.DAL
 
             if (dt != null && dt.Rows.Count > 0 && recordCount > -1)
             {
-                totalRecords = ValueConverter.Int(dt.Rows[0]["nuam_kodn_aeos"]);
-                dt.Columns.Remove("nuam_kodn_aeos");
+                totalRecords = ValueConverter.Int(dt.Rows[0]["total_rows_generated"]);
+                dt.Columns.Remove("total_rows_generated");
             }
 
             if (dt != null && !keepSysCols && dt.Columns.Contains("row_id_generated"))
@@ -617,7 +617,7 @@ namespace HelperLib.DAL
                     {
                         try
                         {
-                            totalRecords = ValueConverter.Int(dr["nuam_kodn_aeos"]);
+                            totalRecords = ValueConverter.Int(dr["total_rows_generated"]);
                         }
                         catch
                         {
@@ -628,7 +628,7 @@ namespace HelperLib.DAL
                     Dictionary<string, object> row = new Dictionary<string, object>();
                     for (int j = 0; j < dr.FieldCount; j++)
                     {
-                        if (dr.GetName(j) == "nuam_kodn_aeos") continue;
+                        if (dr.GetName(j) == "total_rows_generated") continue;
                         if (dr.GetName(j) == "row_id_generated") continue;
                         row[dr.GetName(j)] = dr.GetValue(j);
                     }
@@ -721,7 +721,7 @@ namespace HelperLib.DAL
             if (GetSqlVersion() < MsSqlVersion.Sql2005)
             {
                 string tableAlias = "m" + indexColumn.Replace(".", "_");
-                result = "select " + tableAlias + ".cnt [nuam_kodn_aeos], ";
+                result = "select " + tableAlias + ".cnt [total_rows_generated], ";
                 result += "\r\n";
                 result = result + " from " + strsql.Replace(mainSql, "(select count(*) " + indexColumn + ")") + ") as ";
                 result = result + "select top " + (rs + recordCount - 1) + "; ";
@@ -733,7 +733,7 @@ namespace HelperLib.DAL
             else
             {
                 if (sortKey.Trim() == string.Empty) { sortKey = indexColumn; }
-                result = "select * from (select count(1) over() [nuam_kodn_aeos], ";
+                result = "select * from (select count(1) over() [total_rows_generated], ";
                 result = result + "ROW_NUMBER() OVER (order by " + sortKey + ") AS [row_id_generated], * ";
                 result = result + " from (" + mainSql + ") as da_) as ";
                 result = result + "pg where [row_id_generated] between " + rs + " and " + (rs + recordCount - 1);
