@@ -21,9 +21,9 @@ namespace HelperLib.Conversion
     {
         #region ConvertValues
         /// <summary>
-        /// Default int value used when null or -2147483648
+        /// Default int value used when null or int.MinValue
         /// </summary>
-        public static int NullInt = -2147483648;
+        public static int NullInt = int.MinValue;
         /// <summary>
         /// Checks if objects are equal
         /// </summary>
@@ -449,7 +449,7 @@ namespace HelperLib.Conversion
         /// </summary>
         public static DateTime Date(object dt)
         {
-            DateTime dateVal = new DateTime(1, 1, 1);
+            DateTime dateVal = DateTime.MinValue;
 
             if (dt == null)
                 return dateVal;
