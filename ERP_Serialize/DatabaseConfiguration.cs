@@ -131,12 +131,10 @@ namespace ERP_Serialize
             {
                 if (ProjectStatus.ProjectType == "Application")
                 {
-                    bool isFrmMenu = isFromMenu;
-
                     // The project window opens only when the dialog came from the menu. Either
                     // way, a successful test closes this dialog. A ProjectType other than the two
                     // below just closes it.
-                    if (isFrmMenu == true)
+                    if (isFromMenu == true)
                     {
                         Frm_ApplicationProject objFrm = new Frm_ApplicationProject();
                         // ShowDialog blocks, so this dialog stays open behind the project window
@@ -146,9 +144,7 @@ namespace ERP_Serialize
                 }
                 else if (ProjectStatus.ProjectType == "Module")
                 {
-                    bool isFrmMenu = isFromMenu;
-
-                    if (isFrmMenu == true)
+                    if (isFromMenu == true)
                     {
                         Frm_ModuleProject objFrm = new Frm_ModuleProject();
                         objFrm.ShowDialog();

@@ -56,10 +56,10 @@ namespace ERP_Serialize
                 // Any type other than "application" or "modules" leaves b false and reports an
                 // error.
                 if(_projecttype.ToLower()=="application"){
-                    RadListDataItem item = (RadListDataItem)ddlProjects.SelectedItem;
+                    RadListDataItem item = ddlProjects.SelectedItem;
                     b = ZipProject(item.Text.C2Str(), _projecttype, item.Value.C2Str(), "", item.Tag.C2Str());   
                 }else if(_projecttype.ToLower()=="modules"){
-                    RadListDataItem item = (RadListDataItem)ddlProjects.SelectedItem;
+                    RadListDataItem item = ddlProjects.SelectedItem;
                     // Module items carry "applicationID|version" in Tag, so ids[0] is the
                     // application ID and ids[1] the version; a Tag without a '|' makes ids[1]
                     // throw. With no module listed nothing is selected and b stays false.

@@ -953,8 +953,7 @@ namespace HelperLib.Conversion
                 rmCrypto.IV = ivBytes;
 
 
-                string tx = System.Text.Encoding.UTF8.GetString(rmCrypto.CreateDecryptor().TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length));
-                result = tx; //return
+                result = System.Text.Encoding.UTF8.GetString(rmCrypto.CreateDecryptor().TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length));
             }
             catch { }
             return result;
@@ -1320,7 +1319,7 @@ namespace HelperLib.Conversion
             string xmlString = Str(str);
             if (isAttr)
             {
-                return xmlString.ToString()
+                return xmlString
                                 .Replace("&", "&amp;")
                                 .Replace("\"", "&quot;")
                                 .Replace("'", "&apos;")
@@ -1331,7 +1330,7 @@ namespace HelperLib.Conversion
                                 .Replace("\r", "&#xD;");
             }
             else
-                return xmlString.ToString()
+                return xmlString
                                 .Replace("&", "&amp;")
                                 .Replace("<", "&lt;")
                                 .Replace(">", "&gt;");

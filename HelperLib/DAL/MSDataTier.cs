@@ -298,7 +298,6 @@ namespace HelperLib.DAL
         public LiteSet GetLiteSet(string strsql, Dictionary<string, object> parameters)
         {
             if (Logger.SQLProfilerEnabled) Logger.Profile(ParamToSql(strsql, parameters));
-            SqlCommand command = new SqlCommand();
             ErrorMessage = string.Empty;
             try
             {
@@ -322,7 +321,6 @@ namespace HelperLib.DAL
         public LiteTable GetLiteTable(string strsql, Dictionary<string, object> parameters)
         {
             if (Logger.SQLProfilerEnabled) Logger.Profile(ParamToSql(strsql, parameters));
-            SqlCommand command = new SqlCommand();
             ErrorMessage = string.Empty;
             try
             {

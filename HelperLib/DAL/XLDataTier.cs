@@ -53,7 +53,7 @@ namespace HelperLib.DAL
 
                 // On failure the caller gets null, and the message is kept in ErrorMessage. This
                 // method does not clear an earlier message first.
-                this.ErrorMessage = x.Message.ToString();
+                this.ErrorMessage = x.Message;
                 return null;
 
             }
@@ -124,7 +124,7 @@ namespace HelperLib.DAL
                 }
                 catch (Exception x)
                 {
-                    this.ErrorMessage = x.Message.ToString();
+                    this.ErrorMessage = x.Message;
                     Logger.WriteException(x);
                     return null;
                 }
@@ -185,7 +185,7 @@ namespace HelperLib.DAL
             }
             catch (Exception x)
             {
-                this.ErrorMessage = x.Message.ToString();
+                this.ErrorMessage = x.Message;
                 return null;
             }
 
@@ -240,7 +240,7 @@ namespace HelperLib.DAL
             }
             catch (Exception x)
             {
-                this.ErrorMessage = x.Message.ToString();
+                this.ErrorMessage = x.Message;
                 return null;
             }
 

@@ -67,8 +67,7 @@ namespace HelperLib.WebControls
                     // Example: after ShowError("Saved", "err") with ClientID "msg1" and the
                     // defaults, Value becomes "^`Saved:err`^msg1:8500:RandomDissolve:0". FadeOut
                     // is passed as raw milliseconds, and the style is passed by its enum name.
-                    string tmpVal = string.Format("^{0}^{1}:{2}:{3}:{4}", m_message, this.ClientID, FadeOut, FadeOutStyle.ToString(), OffsetTop.ToString());
-                    this.Value = tmpVal;
+                    this.Value = string.Format("^{0}^{1}:{2}:{3}:{4}", m_message, this.ClientID, FadeOut, FadeOutStyle.ToString(), OffsetTop.ToString());
                 }
                 else
                 {

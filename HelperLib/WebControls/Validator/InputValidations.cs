@@ -51,7 +51,6 @@ namespace HelperLib.WebControls.Validator
                     p.ClientScript.RegisterClientScriptBlock(this.GetType(), "HelperLib.WebControls.Validator.ScriptResource.axd", "<script src=\"" + scriptPath + "\" type=\"text/javascript\"></script>");
 
                     string script = ScriptPre();
-                    string sarr = script;
 
                     ScriptManager sMgr = ScriptManager.GetCurrent(this.p);
                     if (sMgr != null && sMgr.IsInAsyncPostBack)
@@ -59,7 +58,7 @@ namespace HelperLib.WebControls.Validator
                         // During a partial postback, blocks registered through ClientScript are
                         // not sent back to the browser, so the block has to go through
                         // ScriptManager.
-                        ScriptManager.RegisterClientScriptBlock(this.p, this.p.GetType(), DateTime.Now.ToString("yyyyMMMddhhmmsstt"), sarr, true);
+                        ScriptManager.RegisterClientScriptBlock(this.p, this.p.GetType(), DateTime.Now.ToString("yyyyMMMddhhmmsstt"), script, true);
                     }
                     else
                     {
