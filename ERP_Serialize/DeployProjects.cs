@@ -20,7 +20,7 @@ namespace ERP_Serialize
     public partial class DeployProjects : RadForm
     {
         private String path = "";
-        private String otherFolderPath = "";
+        private String otherFilePath = "";
         private String threadFilePath = "";
         String _projecttype = "";
         public DeployProjects()
@@ -52,25 +52,25 @@ namespace ERP_Serialize
         {
             if (this.path != "")
             {
-                Boolean b = false; 
-                // Any type other than "application" or "modules" leaves b false and reports an
-                // error.
+                Boolean deployed = false; 
+                // Any type other than "application" or "modules" leaves deployed false and reports
+                // an error.
                 if(_projecttype.ToLower()=="application"){
                     RadListDataItem item = ddlProjects.SelectedItem;
-                    b = ZipProject(item.Text.C2Str(), _projecttype, item.Value.C2Str(), "", item.Tag.C2Str());   
+                    deployed = ZipProject(item.Text.C2Str(), _projecttype, item.Value.C2Str(), "", item.Tag.C2Str());   
                 }else if(_projecttype.ToLower()=="modules"){
                     RadListDataItem item = ddlProjects.SelectedItem;
                     // Module items carry "applicationID|version" in Tag, so ids[0] is the
                     // application ID and ids[1] the version; a Tag without a '|' makes ids[1]
-                    // throw. With no module listed nothing is selected and b stays false.
+                    // throw. With no module listed nothing is selected and deployed stays false.
                     if (item != null)
                     {
                         String[] ids =item.Tag.C2Str().Split('|');
-                        b = ZipProject(item.Text.C2Str(), _projecttype, ids[0], item.Value.C2Str(), ids[1]);   
+                        deployed = ZipProject(item.Text.C2Str(), _projecttype, ids[0], item.Value.C2Str(), ids[1]);   
                     }
                 }
 
-                if (b)
+                if (deployed)
                 {
                     MessageBox.Show("Successfully done project deployment.", "Success Message",
                        MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -111,7 +111,7 @@ namespace ERP_Serialize
                 {
                     try
                     {
-                        String ssqlFilePath = "";
+                        String threadInfText = "";
                         String threadFileFolderPath = "";
                         if (projectType.ToLower() == "application")
                         {
@@ -119,18 +119,18 @@ namespace ERP_Serialize
                             // The descriptor marks whether the package is a whole application or
                             // one module; for modules the application carries only its ID and the
                             // version and name belong to the module.
-                            ssqlFilePath = "<Thread Type='Application'>" + Environment.NewLine;
-                            ssqlFilePath += "<Application ID= '" + ValueConverter.XmlEncode(appID, true) + "' Version='" + ValueConverter.XmlEncode(veresion, true) + "' Name='" + ValueConverter.XmlEncode(projectName, true) + "'></Application>" + Environment.NewLine;
-                            ssqlFilePath += "<Module></Module>" + Environment.NewLine;
-                            ssqlFilePath += "</Thread>";
+                            threadInfText = "<Thread Type='Application'>" + Environment.NewLine;
+                            threadInfText += "<Application ID= '" + ValueConverter.XmlEncode(appID, true) + "' Version='" + ValueConverter.XmlEncode(veresion, true) + "' Name='" + ValueConverter.XmlEncode(projectName, true) + "'></Application>" + Environment.NewLine;
+                            threadInfText += "<Module></Module>" + Environment.NewLine;
+                            threadInfText += "</Thread>";
                         }
                         else if (projectType.ToLower() == "modules")
                         {
                             threadFileFolderPath = Application.StartupPath + "\\Plugins\\" + projectName + " {" + modID + "}";
-                            ssqlFilePath = "<Thread Type='Module'>" + Environment.NewLine;
-                            ssqlFilePath += "<Application ID= '" + ValueConverter.XmlEncode(appID, true) + "'></Application>" + Environment.NewLine;
-                            ssqlFilePath += "<Module ID='" + ValueConverter.XmlEncode(modID, true) + "' Version='" + ValueConverter.XmlEncode(veresion, true) + "' Name='" + ValueConverter.XmlEncode(projectName, true) + "'></Module>" + Environment.NewLine;
-                            ssqlFilePath += "</Thread>";
+                            threadInfText = "<Thread Type='Module'>" + Environment.NewLine;
+                            threadInfText += "<Application ID= '" + ValueConverter.XmlEncode(appID, true) + "'></Application>" + Environment.NewLine;
+                            threadInfText += "<Module ID='" + ValueConverter.XmlEncode(modID, true) + "' Version='" + ValueConverter.XmlEncode(veresion, true) + "' Name='" + ValueConverter.XmlEncode(projectName, true) + "'></Module>" + Environment.NewLine;
+                            threadInfText += "</Thread>";
                         }
                         // Staging folder is named after the item and its ID, e.g. "Plugins\\Sales
                         // {42}", so different items do not share files.
@@ -142,7 +142,7 @@ namespace ERP_Serialize
                             File.Delete(threadInfPath);
                         using (FileStream fs = File.Open(threadInfPath, FileMode.CreateNew))
                             using (StreamWriter sw = new StreamWriter(fs))
-                                sw.Write(ssqlFilePath);
+                                sw.Write(threadInfText);
                         
                         String appInfoFilePath = threadFileFolderPath + "\\AppInfo.xml";
                         // The schema is written with the data so the tables and column types can
@@ -156,8 +156,8 @@ namespace ERP_Serialize
 
                         // The archive is written next to the staging folder, so it is not itself
                         // included when that folder is compressed.
-                        String threadFilePath1 = threadFileFolderPath + ".thr";
-                        CreateZip(threadFilePath1, txtPassword.Text, threadFileFolderPath);
+                        String tempThreadFilePath = threadFileFolderPath + ".thr";
+                        CreateZip(tempThreadFilePath, txtPassword.Text, threadFileFolderPath);
                         SaveFileDialog fdDialog = new SaveFileDialog();
                         fdDialog.AddExtension = true;
                         fdDialog.DefaultExt = ".thr";
@@ -169,7 +169,7 @@ namespace ERP_Serialize
                         // The staging folder is removed only after a successful copy; cancelling
                         // the dialog returns early and leaves both the folder and the temporary
                         // archive behind.
-                        File.Copy(threadFilePath1, threadFilePath, true);
+                        File.Copy(tempThreadFilePath, threadFilePath, true);
                         Directory.Delete(threadFileFolderPath, true);
                         return true;
                     }
@@ -203,12 +203,12 @@ namespace ERP_Serialize
 
             // The optional extra file picked with "Get File" is copied into the staging folder so
             // it is packed alongside the generated files.
-            if (otherFolderPath != "")
+            if (otherFilePath != "")
             {
                 try
                 {
-                    String fileName = System.IO.Path.GetFileName(otherFolderPath);
-                    String sourcePath = System.IO.Path.GetDirectoryName(otherFolderPath);
+                    String fileName = System.IO.Path.GetFileName(otherFilePath);
+                    String sourcePath = System.IO.Path.GetDirectoryName(otherFilePath);
                     String sourceFolderName = folderName;
 
                     String sourceFile = System.IO.Path.Combine(sourcePath, fileName);
@@ -277,7 +277,7 @@ namespace ERP_Serialize
             if (fdDialog.ShowDialog() == DialogResult.OK)
             {
                 lblFolderPath.Text = fdDialog.FileName;
-                otherFolderPath = fdDialog.FileName;
+                otherFilePath = fdDialog.FileName;
             }
         }
 
@@ -290,15 +290,15 @@ namespace ERP_Serialize
             XmlNode node = document.SelectSingleNode("Project");
             String projectType = node.Attr("Type");
 
-            XmlNode node2 = document.SelectSingleNode("//Connection");
+            XmlNode connectionNode = document.SelectSingleNode("//Connection");
             // This connection string is used once the test connection succeeds; ZipProject later
             // builds its own from the same global values.
-            con = "server=" + node2.Attr("Server") + ";database=" + node2.Attr("Database");
-            Globals.DbConnection.Server = node2.Attr("Server");
-            Globals.DbConnection.Database = node2.Attr("Database");
+            con = "server=" + connectionNode.Attr("Server") + ";database=" + connectionNode.Attr("Database");
+            Globals.DbConnection.Server = connectionNode.Attr("Server");
+            Globals.DbConnection.Database = connectionNode.Attr("Database");
 
 
-            if (node2.Attr("Trusted").C2Bool() == true)
+            if (connectionNode.Attr("Trusted").C2Bool() == true)
             {
                 con += ";Trusted_Connection=yes;";
                 Globals.DbConnection.UserName = "";
@@ -307,14 +307,14 @@ namespace ERP_Serialize
             }
             else
             {
-                con += ";uid=" + node2.Attr("Uid") + ";pwd=" + node2.Attr("Pwd");
-                Globals.DbConnection.UserName = node2.Attr("Uid");
-                Globals.DbConnection.Password = node2.Attr("Pwd");
+                con += ";uid=" + connectionNode.Attr("Uid") + ";pwd=" + connectionNode.Attr("Pwd");
+                Globals.DbConnection.UserName = connectionNode.Attr("Uid");
+                Globals.DbConnection.Password = connectionNode.Attr("Pwd");
                 Globals.DbConnection.IsTrusted = false;
             }
             string msg = "";
-            Boolean b = Globals.DbConnection.TestConnection(out msg);
-            if (b)
+            Boolean isValid = Globals.DbConnection.TestConnection(out msg);
+            if (isValid)
             {
                 HCfg.CreateDBConfiguration(con, DatabaseEngine.SqlServer);
                 MSDataTier dt = new MSDataTier();

@@ -96,9 +96,9 @@ namespace ERP_Serialize
                 return;
             }
 
-            Regex rgDate = new Regex(@"^[0-9]+\.[0-9]+\.[0-9]+$");
+            Regex rgVersion = new Regex(@"^[0-9]+\.[0-9]+\.[0-9]+$");
                
-            if (!rgDate .IsMatch( txtVersion.Text.C2Str()  ))
+            if (!rgVersion .IsMatch( txtVersion.Text.C2Str()  ))
             {
                 MessageBox.Show("Please enter valid version text.", "Version", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
@@ -179,11 +179,11 @@ namespace ERP_Serialize
             MSDataTier obj = new MSDataTier();
 
             string query = " select appcode from tbl_meta_application where appcode = '" + AppCode.C2StrDBSafe() + "' ";
-            string nextid = (string)obj.GetValue(query, new Dictionary<string, object>());
+            string existingCode = (string)obj.GetValue(query, new Dictionary<string, object>());
 
             if (filePath == "")
             {
-                if (nextid != "" && nextid != null)
+                if (existingCode != "" && existingCode != null)
                 {
                     MessageBox.Show("Application Code already exists, Please enter other application code.", "Error Message", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;

@@ -97,18 +97,18 @@ namespace ERP_Serialize.Globals
             // The helper's database configuration is rebuilt on every call, so the last string
             // tested is the one in use afterwards, whether or not the test passed.
             HelperLib.Configurator.HCfg.CreateDBConfiguration(connectionString, HelperLib.Data.DatabaseEngine.SqlServer);
-            HelperLib.DAL.MSDataTier objICS = new HelperLib.DAL.MSDataTier();
+            HelperLib.DAL.MSDataTier dataTier = new HelperLib.DAL.MSDataTier();
             Dictionary<String, object> objPara = new Dictionary<String, object>();
             // The test succeeds only if this table exists and can be read. A server that is
             // reachable but lacks the table still fails.
             String cmdText = " select * from tbl_meta_application ";
-            DataTable dtSalePrice = objICS.GetDataTable(cmdText, objPara);
+            DataTable dtApplications = dataTier.GetDataTable(cmdText, objPara);
             // The helper signals failure with a null table and puts the reason in ErrorMessage.
             // Any table, even one with no rows, counts as success.
-            if (dtSalePrice == null)
+            if (dtApplications == null)
             {
                 val = false;
-                msg = objICS.ErrorMessage;
+                msg = dataTier.ErrorMessage;
             }
             else
             {

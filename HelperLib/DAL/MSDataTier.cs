@@ -1617,24 +1617,24 @@ namespace HelperLib.DAL
 
             if (parameters != null)
             {
-                object obj2;
+                object paramValue;
                 foreach (KeyValuePair<string, object> pair in parameters)
                 {
                     if (!pair.Key.StartsWith("@")) continue;
                     if (pair.Key == "@__TODAY__") continue;
                     if (pair.Key == "@__NOW__") continue;
-                    obj2 = pair.Value;
+                    paramValue = pair.Value;
 
                     if (pair.Value is OuputParameter)
                     {
-                        obj2 = string.Empty;
+                        paramValue = string.Empty;
                     }
                     else if (pair.Value is KeyValuePair<Type, object>)
                     {
                         KeyValuePair<Type, object> ikvp = (KeyValuePair<Type, object>)pair.Value;
-                        obj2 = ikvp.Value;                        
+                        paramValue = ikvp.Value;                        
                     }
-                    SqlParameter param = new SqlParameter(pair.Key, (obj2 == null || (obj2 is int && ((int)obj2) == ValueConverter.NullInt) ? DBNull.Value : obj2));
+                    SqlParameter param = new SqlParameter(pair.Key, (paramValue == null || (paramValue is int && ((int)paramValue) == ValueConverter.NullInt) ? DBNull.Value : paramValue));
                     if (pair.Value is OuputParameter)
                     {
                         param.SqlDbType = (pair.Value as OuputParameter).DataType;

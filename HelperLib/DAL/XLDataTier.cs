@@ -82,11 +82,11 @@ namespace HelperLib.DAL
                 // A text file holds a single table, so the file name after the last backslash is
                 // reported as the only sheet. Because there is no OLE DB call here, a missing file
                 // still returns one row.
-                string colname = filename.Substring(filename.LastIndexOf('\\') + 1);
+                string sheetName = filename.Substring(filename.LastIndexOf('\\') + 1);
                 dt.Columns.Add("TABLE_NAME");
 
                 DataRow row = dt.NewRow();
-                row["TABLE_NAME"] = colname;
+                row["TABLE_NAME"] = sheetName;
                 dt.Rows.Add(row);
                 return dt;
             }

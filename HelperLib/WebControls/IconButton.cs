@@ -12,10 +12,10 @@ namespace HelperLib.WebControls
         {
             // Hooked to Load rather than Render so the script is registered while the page can
             // still emit script blocks.
-            this.Load += new EventHandler(DragScript_Load);
+            this.Load += new EventHandler(IconButton_Load);
         }
 
-        private void DragScript_Load(object sender, EventArgs e)
+        private void IconButton_Load(object sender, EventArgs e)
         {
             string url = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "HelperLib.WebControls.IconButton.js");
             // Type plus key make this registration idempotent, so a page with many IconButtons
