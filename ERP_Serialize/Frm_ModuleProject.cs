@@ -275,8 +275,8 @@ namespace ERP_Serialize
                         {
                             // A new row has no ID yet, so one is built as "Module_" plus the name
                             // with spaces removed. For example, "Sales Orders" becomes
-                            // "Module_SalesOrders". Line 251 builds the same value, so the file
-                            // and the table row share one module_pid.
+                            // "Module_SalesOrders". The insert below builds the same value, so the
+                            // file and the table row share one module_pid.
                             ModulXML += @"<Module Name='" + ValueConverter.XmlEncode(dtModules.Rows[i]["Module Name"].C2Str(), true) + "' ID='Module_" + ValueConverter.XmlEncode(dtModules.Rows[i]["Module Name"].C2Str().Replace(" ", ""), true)
                                         + "' Version='" + ValueConverter.XmlEncode(dtModules.Rows[i]["Module Version"].C2Str(), true) + "' Description='" + ValueConverter.XmlEncode(dtModules.Rows[i]["Description"].C2Str(), true) + "' /> " + Environment.NewLine;
                         }

@@ -282,8 +282,8 @@ namespace HelperLib.Data
                         }
                         else
                         {
-                            // Every other value goes through C.JSEncode, which decides its JSON
-                            // form.
+                            // Every other value goes through ValueConverter.JSEncode, which decides
+                            // its JSON form.
                             val = ValueConverter.JSEncode(dr[c]) + ", ";
                         }
                         // AppendLine leaves a newline after each ", ". The Trim below must run

@@ -250,8 +250,8 @@ namespace HelperLib.Data
         {
             Dictionary<string, HashSet<LiteRow>> dict = _indexes[colName];
             HashSet<LiteRow> rowCol = null;
-            // Values are keyed by their C.Str text, so values that convert to the same string
-            // share an entry.
+            // Values are keyed by their ValueConverter.Str text, so values that convert to the
+            // same string share an entry.
             dict.TryGetValue(HelperLib.Conversion.ValueConverter.Str(lr[colName]), out rowCol);
             if (rowCol == null)
             {
